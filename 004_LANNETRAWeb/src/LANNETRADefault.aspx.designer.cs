@@ -1,0 +1,7 @@
+namespace LANNETRA.Web
+{
+    public partial class LANNETRADefault
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
