@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="LANNETRA.Web.Global" Language="C#" %>

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace LANNETRA.Tests
+{
+    /// <summary>
+    /// A browser on the started program: keeps its cookies and does not follow redirects by itself.
+    /// Also sets up rows in MariaDB and keys in Redis through their command-line clients.
+    /// </summary>
+    public class Browser
+    {
+        public const string Site = "http://127.0.0.1:8080";
+        public const string BackEnd = "http://127.0.0.1:8081";
+        public readonly CookieContainer Cookies = new CookieContainer();
+        public readonly HttpClient Http;
+
+        public Browser()
+        {
+            Http = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false });
+        }
+
+        public HttpResponseMessage Get(string url) => Http.GetAsync(url).Result;
+
+        public HttpResponseMessage Post(string url, Dictionary<string, string> fields) =>
+            Http.PostAsync(url, new FormUrlEncodedContent(fields)).Result;
+
+        public static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+
+        /// <summary>The site's Action.aspx with the action's fields.</summary>
+        public string Action(string action, params (string, string)[] fields)
+        {
+            var form = new Dictionary<string, string> { ["Action"] = action };
+            foreach (var (k, v) in fields) form[k] = v;
+            return Text(Post(Site + "/Action.aspx", form));
+        }
+
+        public static string Run(string file, string args, string input = null)
+        {
+            var start = new ProcessStartInfo(file, args) { RedirectStandardOutput = true, RedirectStandardInput = input != null, RedirectStandardError = true };
+            using var p = Process.Start(start);
+            if (input != null) { p.StandardInput.Write(input); p.StandardInput.Close(); }
+            string output = p.StandardOutput.ReadToEnd();
+            string error = p.StandardError.ReadToEnd();
+            p.WaitForExit();
+            if (p.ExitCode != 0) throw new Exception(file + " failed: " + error);
+            return output.Trim();
+        }
+
+        /// <summary>Runs SQL on the database lannetra and gives the first column of the last row, or null.</summary>
+        public static string Sql(string sql)
+        {
+            string output = Run("mariadb", "-N -B lannetra", sql);
+            return output.Length == 0 ? null : output.Substring(output.LastIndexOf('\n') + 1).Split('\t')[0];
+        }
+
+        public static string Redis(string args) => Run("redis-cli", "-h 127.0.0.1 " + args);
+    }
+}
