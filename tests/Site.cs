@@ -25,6 +25,26 @@ namespace LANNETRA.Tests
 
         public HttpResponseMessage Get(string url) => Http.GetAsync(url).Result;
 
+        /// <summary>
+        /// Signs in as a WeChat user of the stand-in (profile index in stubs/wechat_users.json) the way
+        /// a browser does: the page, the stand-in's authorize, OAuth.aspx. Gives where OAuth.aspx sends it.
+        /// </summary>
+        public string SignIn(int profile = 0, string query = "index=1")
+        {
+            string authorize = Get(Site + "/LANNETRADefault.aspx?" + query).Headers.Location.ToString().Split('#')[0];
+            string callback = Get(authorize + "&user=" + profile).Headers.Location.ToString();
+            return Get(callback).Headers.Location?.ToString();
+        }
+
+        /// <summary>Signs in as a new user of the stand-in and gives that user's user_id.</summary>
+        public int SignInNew(int profile = 0)
+        {
+            string openid = "oStub000000000000000000000" + (profile + 1);
+            Sql("delete from main_users where user_id in (select user_id from wechat_users where openid='" + openid + "'); delete from wechat_users where openid='" + openid + "'");
+            SignIn(profile);
+            return int.Parse(Sql("select user_id from wechat_users where openid='" + openid + "'"));
+        }
+
         public HttpResponseMessage Post(string url, Dictionary<string, string> fields) =>
             Http.PostAsync(url, new FormUrlEncodedContent(fields)).Result;
 

@@ -24,7 +24,7 @@ namespace LANNETRA.FrontProxy
         public String GetIpArea(String ip)
         {
             WebClient webClient = new WebClient();
-            string getUrl = String.Format("http://api.ip138.com/query/?ip={0}&datatype=txt&token=YOUR_IP138_TOKEN", ip);
+            string getUrl = String.Format("{1}/query/?ip={0}&datatype=txt&token=YOUR_IP138_TOKEN", ip, getConfigItem("ipAreaInterface"));
             webClient.Encoding = Encoding.GetEncoding("UTF-8");
             string result = webClient.DownloadString(getUrl);
             return result;
@@ -145,7 +145,7 @@ namespace LANNETRA.FrontProxy
                     client.SetPhoneInfo("sms_phone:" + phone, ip);//仅做手机号记录 无其他信息
                     client.SetDateIpPhoneInfo(ip, phone);
                     client.SetSuccessDateIpPhoneInfo(ip, phone);
-                    return 1;//调用图片验证码接口
+                    return -1;//生成验证码成功
 
                 }
                 return -1;

@@ -20,6 +20,8 @@ namespace LANNETRA.FrontProxy
         private string secret_mp = string.Empty;
         private string share_appid_mp = string.Empty;
         private string redirect_uri = string.Empty;
+        private string wechat_open_host = string.Empty;
+        private string wechat_api_host = string.Empty;
 
         public WechatProxy() : base()
         {
@@ -28,6 +30,8 @@ namespace LANNETRA.FrontProxy
             string encryptedSecretMP = ConfigurationManager.AppSettings["secret_mp"];
             this.secret_mp = SecurityHelper.DecryptWithDES(encryptedSecretMP);
             this.redirect_uri = ConfigurationManager.AppSettings["redirect_uri"];
+            this.wechat_open_host = ConfigurationManager.AppSettings["wechat_open_host"];
+            this.wechat_api_host = ConfigurationManager.AppSettings["wechat_api_host"];
 
             // share_appid_mp is left out of this check, so JsapiTicket can return a null appId.
             // The secret is checked only after decryption has finished.
@@ -40,11 +44,11 @@ namespace LANNETRA.FrontProxy
             // The state value is fixed, so it is the same for every request.
             string state = "100";
             string scope = "snsapi_userinfo";
-            return string.Format("https://open.weixin.qq.com/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope={2}&state={3}#wechat_redirect", 
+            return string.Format("{4}/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope={2}&state={3}#wechat_redirect", 
                 this.appid_mp, 
                 HttpUtility.UrlEncode(MakeQueryStringForActive(this.redirect_uri, urlStr)), 
                 scope, 
-                state);
+                state, this.wechat_open_host);
         }
 
         public string MakeQueryStringForActive(string base_url, string urlStr)
@@ -65,7 +69,7 @@ namespace LANNETRA.FrontProxy
             WechatUserToken wut = null;
             // The code is placed in the URL without encoding, and the decrypted secret becomes
             // part of the URL.
-            string url = string.Format("https://api.weixin.qq.com/sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code", this.appid_mp, this.secret_mp, code);
+            string url = string.Format("{3}/sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code", this.appid_mp, this.secret_mp, code, this.wechat_api_host);
 
             // dicc is null if the body is JSON null. A body that is not a JSON object makes
             // DeserializeObject throw. Neither case is caught here.
@@ -87,7 +91,7 @@ namespace LANNETRA.FrontProxy
             WechatUsers wu = null;
 
             WebClient wc = new WebClient();
-            string url = string.Format("https://api.weixin.qq.com/sns/userinfo?access_token={0}&openid={1}&lang=zh_CN", access_token, openid);
+            string url = string.Format("{2}/sns/userinfo?access_token={0}&openid={1}&lang=zh_CN", access_token, openid, this.wechat_api_host);
             wc.Encoding = Encoding.GetEncoding("UTF-8");
             var dicc = JsonConvert.DeserializeObject<Dictionary<string, object>>(wc.DownloadString(url));
 
@@ -131,7 +135,7 @@ namespace LANNETRA.FrontProxy
             WechatUsers wu = new WechatUsers();
 
             WebClient wc = new WebClient();
-            string url = string.Format("https://api.weixin.qq.com/sns/userinfo?access_token={0}&openid={1}&lang=zh_CN", access_token, openid);
+            string url = string.Format("{2}/sns/userinfo?access_token={0}&openid={1}&lang=zh_CN", access_token, openid, this.wechat_api_host);
             wc.Encoding = Encoding.GetEncoding("UTF-8");
             var dicc = JsonConvert.DeserializeObject<Dictionary<string, object>>(wc.DownloadString(url));
 

@@ -3550,5 +3550,18 @@ namespace LANNETRA.Service
 
 			return result;
 		}
+
+		#region 首页赛事
+		/// <summary>
+		/// 获取 首页展示的赛事
+		/// The home page shows the first page of the newest events (GetActivities type 1, no
+		/// filters). Same replies as GetActivities: JSON list, null when none, "-1" on error.
+		/// </summary>
+		/// <returns></returns>
+		public string GetHomePageActivity()
+		{
+			return GetActivities(1, 1, 10, "", "", "");
+		}
+		#endregion
 	}
 }

@@ -694,5 +694,72 @@ namespace LANNETRA.Service
             return userid;
         }
         
+        #region 后台接口补充
+        /// <summary>
+        /// 根据openid查询绑定的用户ID
+        /// Returns the user_id of the wechat_users row as text, "0" when there is no row (the
+        /// caller reads exactly "0" as not found), or "-1" on error.
+        /// </summary>
+        /// <param name="openid"></param>
+        /// <returns></returns>
+        public string FindWechatUserID(string openid)
+        {
+            string user_id = "0";
+            string sql = "select user_id from wechat_users where openid=@openid";
+            List<MySqlParameter> paras = new List<MySqlParameter>();
+            paras.Add(new MySqlParameter("@openid", openid));
+
+            try
+            {
+                using (MySqlDataReader reader = MySqlHelper.ExecuteReader(connStr, sql, paras.ToArray()))
+                {
+                    if (reader.Read() && !reader.IsDBNull(0))
+                    {
+                        user_id = reader.GetInt32(0).ToString();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("通过openid查询微信用户ID错误：" + ex.Message);
+                return "-1";
+            }
+            return user_id;
+        }
+
+        /// <summary>
+        /// 微信端短信验证通过后绑定手机号
+        /// The code has already been checked by the caller: this writes the phone onto the
+        /// main_users row of user_id. Returns 1 when that row exists, 0 when it does not or on
+        /// error.
+        /// </summary>
+        /// <param name="phone"></param>
+        /// <param name="validateCode"></param>
+        /// <param name="user_id"></param>
+        /// <returns></returns>
+        public int SendMsgByWechat(string phone, int validateCode, int user_id)
+        {
+            string sql = "update main_users set phone=@phone where user_id=@user_id";
+            List<MySqlParameter> paras = new List<MySqlParameter>();
+            paras.Add(new MySqlParameter("@phone", phone));
+            paras.Add(new MySqlParameter("@user_id", user_id));
+
+            try
+            {
+                // The count is of matched rows (the connector's default), so binding the phone
+                // the row already has still answers 1.
+                if (MySqlHelper.ExecuteNonQuery(connStr, sql, paras.ToArray()) > 0)
+                {
+                    return 1;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("微信用户绑定手机号错误：" + ex.Message);
+            }
+            return 0;
+        }
+        #endregion
+
     }
 }

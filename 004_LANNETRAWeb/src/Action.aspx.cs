@@ -61,10 +61,10 @@ namespace LANNETRA.Web
             if (Request.Form["Action"] == "GetVerificationCode")
             {
                 string phone = Request.Form["phone"].ToString();
-                string csessionid = Request.Form["csessionid"].ToString();
-                string sig= Request.Form["sig"].ToString();
-                string token = Request.Form["token"].ToString();
-                string scene = Request.Form["scene"].ToString();
+                string csessionid = Request.Form["csessionid"];
+                string sig= Request.Form["sig"];
+                string token = Request.Form["token"];
+                string scene = Request.Form["scene"];
                 SmsProxy smsProxy = new SmsProxy();
                 string userIp = Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
                 if (userIp == null)

@@ -17,7 +17,7 @@ namespace LANNETRA.Web
             {
                 String code = Request.QueryString["code"].ToString();
                 String state = Request.QueryString["state"];
-                String mypath = Request.QueryString["mypath"];
+                String mypath = Request.QueryString["mypath"] ?? "";
                 if (!String.IsNullOrEmpty(code) && state == "100")
                 {
 
