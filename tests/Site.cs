@@ -5,6 +5,9 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
+// the tests share one running program, its database and its Redis
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LANNETRA.Tests
 {
     /// <summary>

@@ -1662,8 +1662,8 @@ namespace LANNETRA.Service
                     }
                     ppr.point_type = 1;
                     ppr.memo = null;
-                    // The result is "product_id|cur_point". The record stores the read cur_point
-                    // plus this vote's points.
+                    // The result is "product_id|cur_point". The read cur_point already holds this
+                    // vote's points (UpdateCurPoint ran first).
                     string productIdAndCurPoint = asc.GetProductIDAndCurPoint(active_id, product_no);//获取product_id 和cur_point
                     if (productIdAndCurPoint == "-1")
                     {
@@ -1671,7 +1671,7 @@ namespace LANNETRA.Service
                     }
                     string[] idAndpoint = productIdAndCurPoint.Split(new char[] { '|' });
                     ppr.product_id = Convert.ToInt32(idAndpoint[0]);
-                    ppr.cur_point = Convert.ToInt32(idAndpoint[1]) + ppr.change_point;
+                    ppr.cur_point = Convert.ToInt32(idAndpoint[1]);
                     if (asc.AddPrductPointRecord(ppr) == -1)
                     {
                         throw new Exception("添加 prduct_point_record数据出错");
