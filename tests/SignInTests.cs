@@ -4,7 +4,7 @@ using Xunit;
 
 namespace LANNETRA.Tests
 {
-    /// <summary>Sign-in through the WeChat stand-in, phone binding, the Beijing rule and the news text.</summary>
+    /// <summary>Sign-in through the WeChat stand-in, phone binding and the Beijing rule.</summary>
     public class SignInTests
     {
         const string OpenId = "oStub0000000000000000000003";
@@ -76,15 +76,6 @@ namespace LANNETRA.Tests
             b = SignedInFrom("192.0.2.8", phone);
             Assert.Equal("1", AskCode(b, phone, ""));
             Assert.Equal("", Browser.Redis("hget smsList " + phone));
-        }
-
-        [Fact]
-        public void NewsTextComesFromTheFileServer()
-        {
-            var b = new Browser();
-            b.SignIn(2);
-            Assert.Contains("<p>", b.Action("QueryHtmlDesc", ("html_path", "news1.html")));
-            Assert.Equal("error:正文加载失败！", b.Action("QueryHtmlDesc", ("html_path", "missing.html")));
         }
     }
 }

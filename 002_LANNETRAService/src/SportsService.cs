@@ -1073,7 +1073,8 @@ namespace LANNETRA.Service
                             	a.active_end_time,
                             	d.dict_desc as active_place,
                             	a.sub_name,
-                            	a.img_path
+                            	a.img_path,
+                            	a.group_enroll_amt
                             FROM
                             	activity a INNER JOIN dicts d ON a.active_place=d.dict_value
                             WHERE
@@ -1093,6 +1094,7 @@ namespace LANNETRA.Service
 						myEnroll.active_place = dr.GetString(4);
                         myEnroll.sub_name = dr.IsDBNull(5) ? null : dr.GetString(5);
 						myEnroll.img_path = dr.IsDBNull(6) ? null : dr.GetString(6);
+						myEnroll.group_enroll_amt = dr.IsDBNull(7) ? 0 : dr.GetInt32(7);
 					}
 				}
 			}

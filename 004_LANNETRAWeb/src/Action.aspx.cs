@@ -2017,7 +2017,8 @@ namespace LANNETRA.Web
         //两种数据 ，一种图片路径，一种原始数据
         private string Base64StringToImage(string imgBase64StringOrPath)
         {
-            string savePath = uploadfilePath+"\\";
+            //Bitmap.Save交给libgdiplus的路径不经MONO_IOMAP，反斜杠须换成本机分隔符
+            string savePath = uploadfilePath.Replace('\\', Path.DirectorySeparatorChar);
 
             if (!Directory.Exists(savePath))
             {
