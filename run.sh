@@ -49,11 +49,23 @@ start_redis() {
     fi
 }
 
-# an ASP.NET application under fastcgi-mono-server4, behind nginx
-start_app() { # name folder fastcgi-port
+# an ASP.NET application under fastcgi-mono-server4 at port+1000, behind nginx at port
+start_app() { # name folder port
     mkdir -p "$2/log"
-    MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$2" /socket=tcp:127.0.0.1:$3 >"$RUN/$1.log" 2>&1 &
+    MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$2" /socket=tcp:127.0.0.1:$(($3 + 1000)) >"$RUN/$1.log" 2>&1 &
     remember "$1" $!
+    cat > "$RUN/$1.server" <<EOF
+server {
+    listen 127.0.0.1:$3;
+    root $2;
+    location / {
+        include /etc/nginx/fastcgi_params;
+        fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+        fastcgi_param PATH_INFO "";
+        fastcgi_pass 127.0.0.1:$(($3 + 1000));
+    }
+}
+EOF
 }
 
 start_nginx() {
@@ -71,26 +83,7 @@ http {
     uwsgi_temp_path $RUN/nginx-uwsgi;
     scgi_temp_path $RUN/nginx-scgi;
     fastcgi_read_timeout 300;
-    server {
-        listen 127.0.0.1:8080;
-        root $ROOT/004_LANNETRAWeb/src;
-        location / {
-            include /etc/nginx/fastcgi_params;
-            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
-            fastcgi_param PATH_INFO "";
-            fastcgi_pass 127.0.0.1:9080;
-        }
-    }
-    server {
-        listen 127.0.0.1:8081;
-        root $ROOT/005_LANNETRAInterface/src;
-        location / {
-            include /etc/nginx/fastcgi_params;
-            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
-            fastcgi_param PATH_INFO "";
-            fastcgi_pass 127.0.0.1:9081;
-        }
-    }
+    include $RUN/*.server;
 }
 EOF
     nginx -c "$RUN/nginx.conf" -p "$RUN" || return 1
@@ -103,8 +96,8 @@ start() {
         (cd "$ROOT" && MONO_IOMAP=all mono stubs/StubServer/bin/StubServer.exe >"$RUN/stubs.log" 2>&1) &
         remember stubs $!
     fi
-    start_app interface "$ROOT/005_LANNETRAInterface/src" 9081
-    start_app web "$ROOT/004_LANNETRAWeb/src" 9080
+    start_app interface "$ROOT/005_LANNETRAInterface/src" 8081
+    start_app web "$ROOT/004_LANNETRAWeb/src" 8080
     start_nginx || return 1
     wait_port 9081 && wait_port 9080 && wait_port 8080 || return 1
     # the first request of each application compiles it: make it here
