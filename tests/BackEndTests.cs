@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Text.Json;
 using Xunit;
@@ -30,23 +31,26 @@ namespace LANNETRA.Tests
         }
 
         [Fact]
-        public void PhotoNewsEndpointsReadDatumAndItsDetails()
+        public void PhotoNewsEndpointsGiveAnEntryPerAlbumAndPerPhoto()
         {
-            Browser.Sql("delete from datum where datum_id=910001; delete from datum_detail where datum_id=910001;"
-                + "insert into datum(datum_id,datum_type,title,title_img_path) values(910001,910001,'BE photos','t.jpg');"
-                + "insert into datum_detail(datum_id,datum_sub_no,origin_path,small_img_path) values(910001,910001,'o1.jpg','s1.jpg'),(910001,910002,'o2.jpg','s2.jpg')");
+            Browser.Sql("delete from datum where datum_id in (910001,910002); delete from datum_detail where datum_id in (910001,910002) or datum_sub_no=919999;"
+                + "insert into datum(datum_id,datum_type,title,title_img_path,create_time) values(910001,910001,'BE photos','t.jpg','2020-01-01'),(910002,910001,'BE newer','u.jpg','2021-01-01');"
+                + "insert into datum_detail(datum_id,datum_sub_no,origin_path,small_img_path) values(910001,910001,'o1.jpg','s1.jpg'),(910001,910002,'o2.jpg','s2.jpg'),(910001,910003,'o3.jpg','s3.jpg'),"
+                + "(910002,910004,'o4.jpg','s4.jpg'),(910002,910005,'o5.jpg','s5.jpg')");
 
-            string list = Call("GetListPage", ("datum_type", "910001"));
-            Assert.Contains("\"datum_id\":910001", list);
-            Assert.Contains("\"imaNum\":2", list);
+            var list = JsonDocument.Parse(Call("GetListPage", ("datum_type", "910001"))).RootElement;
+            Assert.Equal("910002:2,910001:3", string.Join(",", list.EnumerateArray().Select(d => d.GetProperty("datum_id") + ":" + d.GetProperty("imaNum"))));
+            Assert.Equal("", Call("GetListPage", ("datum_type", "919999")));
 
-            string thumbs = Call("GetDetailedList", ("datum_id", "910001"));
-            Assert.Contains("\"title\":\"BE photos\"", thumbs);
-            Assert.Matches("\"small_img_path\":\"s[12].jpg\"", thumbs);
+            var thumbs = JsonDocument.Parse(Call("GetDetailedList", ("datum_id", "910001"))).RootElement;
+            Assert.Equal("910001:s1.jpg,910002:s2.jpg,910003:s3.jpg", string.Join(",", thumbs.EnumerateArray().Select(d => d.GetProperty("datum_sub_no") + ":" + d.GetProperty("small_img_path")).OrderBy(x => x)));
+            Assert.Contains("\"title\":\"BE photos\"", thumbs.GetRawText());
+            Assert.Equal("", Call("GetDetailedList", ("datum_id", "919999")));
 
             string photo = Call("GetPhotoDetails", ("datum_sub_no", "910002"));
             Assert.Contains("\"origin_path\":\"o2.jpg\"", photo);
             Assert.Contains("\"title\":\"BE photos\"", photo);
+            Assert.Equal("", Call("GetPhotoDetails", ("datum_sub_no", "919999")));
         }
 
         [Fact]

@@ -376,6 +376,7 @@ namespace LANNETRA.Service
                         WHERE
                         	d.datum_id = dd.datum_id
                         AND d.datum_type = @datum_type
+                        GROUP BY d.datum_id
                         ORDER BY
                         	create_time DESC";
 
@@ -435,7 +436,8 @@ namespace LANNETRA.Service
                         	datum_detail dd
                         WHERE
                         	d.datum_id = dd.datum_id
-                        AND dd.datum_id = @datum_id";
+                        AND dd.datum_id = @datum_id
+                        GROUP BY dd.datum_sub_no";
 
 			List<MySqlParameter> para = new List<MySqlParameter>();
 			
@@ -492,7 +494,8 @@ namespace LANNETRA.Service
                         	datum_detail dd
                         WHERE
                         	d.datum_id = dd.datum_id
-                        AND dd.datum_sub_no = @datum_sub_no";
+                        AND dd.datum_sub_no = @datum_sub_no
+                        GROUP BY dd.datum_sub_no";
 
 			List<MySqlParameter> para = new List<MySqlParameter>();
 			para.Add(new MySqlParameter("@datum_sub_no", datum_sub_no));
