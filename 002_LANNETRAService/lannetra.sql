@@ -152,7 +152,7 @@ CREATE TABLE IF NOT EXISTS team_users (
     cloth_size     VARCHAR(20)   NULL,
     add_service    INT           NULL,
     img_path       VARCHAR(500)  NULL,
-    PRIMARY KEY (team_id, user_id)
+    KEY (team_id, user_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Rally (car) team enrolment: one row per crew (driver 1, driver 2, emergency contact 3).

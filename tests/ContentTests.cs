@@ -247,6 +247,21 @@ namespace LANNETRA.Tests
         }
 
         [Fact]
+        public void AddEnrollLetsAUserEnrolAloneInTwoActivities()
+        {
+            Content();
+            var (b, user) = SignedIn(Phone);
+            Browser.Sql("update activity set enroll_end_time=now()+interval 1 day where active_id=920202");
+            string[] second = EnrollFields(Phone, 0, "");
+            second[1] = "920202";
+            Assert.Equal("1", Act(b, "AddEnroll", EnrollFields(Phone, 0, "")));
+            Assert.Equal("1", Act(b, "AddEnroll", second));
+            Assert.Equal("2", Browser.Sql("select count(*) from team_users where team_id=0 and user_id=" + user));
+            foreach (string folder in Directory.GetDirectories(Path.Combine(Web, "userimg"), "活动ID：92020?(活动920201)"))
+                Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void GetMyTeamListListsTheTeamsTheUserIsIn()
         {
             Content();
