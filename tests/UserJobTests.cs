@@ -40,10 +40,11 @@ namespace LANNETRA.Tests
         }
 
         [Fact]
-        public void JsapiTicketSignsTheTicketInRedis()
+        public void JsapiTicketSignsTheTicketTheStandInKeepsInRedis()
         {
-            string ticket = "ticket930101-" + Guid.NewGuid().ToString("N");
-            Browser.Redis("set dyh:wechat:jsapi_ticket " + ticket);
+            string ticket = Browser.Redis("get dyh:wechat:jsapi_ticket");
+            Assert.NotEmpty(ticket);
+            Assert.InRange(long.Parse(Browser.Redis("ttl dyh:wechat:jsapi_ticket")), 1, 7200);
             string url = "http://127.0.0.1:8080/LANNETRADefault.aspx?index=1&a=930101";
             var reply = JsonDocument.Parse(browser.Action("JsapiTicket", ("url", url))).RootElement;
             string timestamp = reply.GetProperty("timestamp").GetString(), nonce = reply.GetProperty("nonceStr").GetString();

@@ -7,7 +7,9 @@
 //    check is plain (c_session, sig, token and scene all given); the SMS goes to outbox.txt and is
 //    recorded through RedisSMSStatusQueue.AddSMSStatus, as the real sender does;
 //  - the IP-area lookup (api.ip138.com): /query/, over the ranges in ip_areas.txt;
-//  - the file server behind imgServiceForIntranet: every other path, from the folder files/.
+//  - the file server behind imgServiceForIntranet: every other path, from the folder files/;
+//  - the WeChat token service that shares Redis with the site: a JS-SDK ticket of its own making in
+//    dyh:wechat:jsapi_ticket, set at start for two hours and renewed every hour.
 using LANNETRA.Service;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -40,6 +42,7 @@ namespace LANNETRA.Stubs
         private static readonly Dictionary<string, string[]> codes = new Dictionary<string, string[]>();
         // access_token -> openid
         private static readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
+        private static Timer ticketTimer;
 
         private static readonly Dictionary<string, string> contentTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
@@ -61,6 +64,7 @@ namespace LANNETRA.Stubs
             filesDir = Path.GetFullPath(Path.Combine(stubsDir, "files"));
             users = JArray.Parse(File.ReadAllText(Path.Combine(stubsDir, "wechat_users.json"), Encoding.UTF8));
             ipAreas = LoadIpAreas(Path.Combine(stubsDir, "ip_areas.txt"));
+            ticketTimer = new Timer(RenewJsapiTicket, null, 0, 3600 * 1000);
 
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(prefix);
@@ -234,6 +238,25 @@ namespace LANNETRA.Stubs
             }
             RedisSMSStatusQueue.Instance.AddSMSStatus(phone, yzm, 1, count);
             Text(ctx, 200, "1");
+        }
+
+        #endregion
+
+        #region 微信JS-SDK票据
+
+        /// <summary>
+        /// Puts a new random ticket in dyh:wechat:jsapi_ticket for 7200 s, as WeChat's ticket lasts.
+        /// </summary>
+        private static void RenewJsapiTicket(object state)
+        {
+            try
+            {
+                RedisWebCache.Instance.SaveToCache("dyh:wechat:jsapi_ticket", NewId(), 7200);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex);
+            }
         }
 
         #endregion
