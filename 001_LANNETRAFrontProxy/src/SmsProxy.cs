@@ -23,11 +23,13 @@ namespace LANNETRA.FrontProxy
         /// <returns></returns>
         public String GetIpArea(String ip)
         {
-            WebClient webClient = new WebClient();
-            string getUrl = String.Format("{1}/query/?ip={0}&datatype=txt&token=YOUR_IP138_TOKEN", ip, getConfigItem("ipAreaInterface"));
-            webClient.Encoding = Encoding.GetEncoding("UTF-8");
-            string result = webClient.DownloadString(getUrl);
-            return result;
+            using (WebClient webClient = new WebClient())
+            {
+                string getUrl = String.Format("{1}/query/?ip={0}&datatype=txt&token=YOUR_IP138_TOKEN", ip, getConfigItem("ipAreaInterface"));
+                webClient.Encoding = Encoding.GetEncoding("UTF-8");
+                string result = webClient.DownloadString(getUrl);
+                return result;
+            }
         }
         /// <summary>
         /// 检测ip是否属于北京
@@ -201,7 +203,11 @@ namespace LANNETRA.FrontProxy
                 client.DelSms(phone);
                 return 1;
             }
-            //验证码错误
+            //验证码错误，错满5次作废
+            if (client.AddSmsFailCount(phone) >= 5)
+            {
+                client.DelSms(phone);
+            }
             return 0;
         }
 
@@ -253,7 +259,11 @@ namespace LANNETRA.FrontProxy
                 }
                 return resultFalg;
             }
-            //验证码错误
+            //验证码错误，错满5次作废
+            if (client.AddSmsFailCount(phone) >= 5)
+            {
+                client.DelSms(phone);
+            }
             return 0;
         }
     }

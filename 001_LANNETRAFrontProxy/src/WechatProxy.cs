@@ -41,8 +41,10 @@ namespace LANNETRA.FrontProxy
 
         public string GetWechatRedirectUrlForActive(string urlStr)
         {
-            // The state value is fixed, so it is the same for every request.
-            string state = "100";
+            // A new state for each sign-in, kept in a cookie; OAuth.aspx signs in only when the
+            // callback carries the same state.
+            string state = Guid.NewGuid().ToString("N");
+            HttpContext.Current.Response.Cookies.Add(new HttpCookie("wechat_state", state));
             string scope = "snsapi_userinfo";
             return string.Format("{4}/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope={2}&state={3}#wechat_redirect", 
                 this.appid_mp, 
@@ -196,9 +198,10 @@ namespace LANNETRA.FrontProxy
             string wechat_jsapi_ticket = redis_queue.GetWechatJsapiTicket();
             // The timestamp comes from the same store as the ticket.
             long timestamp = redis_queue.UnixTimeNow();
-            // The lower bound keeps the nonce at least eight digits long. Random is static and not
-            // synchronized, so it is shared by every instance and every request thread.
-            int noncestr = rand.Next(10000000, int.MaxValue);
+            // The lower bound keeps the nonce at least eight digits long. Random is static and
+            // shared by every request thread, so it is used under a lock.
+            int noncestr;
+            lock (rand) noncestr = rand.Next(10000000, int.MaxValue);
 
             // The fields go into the signed string in alphabetical order of their keys. The url is
             // used exactly as given, with no encoding. The timestamp and noncestr are returned to

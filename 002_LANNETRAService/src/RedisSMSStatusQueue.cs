@@ -279,6 +279,18 @@ namespace LANNETRA.Service
         {
             IDatabase db = redis.GetDatabase();
             db.HashDelete("smsList", phone);
+            db.HashDelete("smsFailList", phone);
+        }
+
+        /// <summary>
+        /// 验证码错误次数加1，返回错误次数（DelSms时清零）
+        /// </summary>
+        /// <param name="phone"></param>
+        /// <returns></returns>
+        public long AddSmsFailCount(string phone)
+        {
+            IDatabase db = redis.GetDatabase();
+            return db.HashIncrement("smsFailList", phone, 1);
         }
 
         public long UnixTimeNow()

@@ -73,9 +73,9 @@ namespace LANNETRA.Web
         private static string Base64Decode(Encoding encodeType, string result)
         {
             string strResult = string.Empty;
-            byte[] bt = Convert.FromBase64String(result.Replace(" ", "+"));
             try
             {
+                byte[] bt = Convert.FromBase64String(result.Replace(" ", "+"));
                 strResult = encodeType.GetString(bt);
             }
             catch

@@ -15,10 +15,10 @@ namespace LANNETRA.Web
             HttpResponse myResponse = HttpContext.Current.Response;
             try
             {
-                String code = Request.QueryString["code"].ToString();
+                String code = Request.QueryString["code"];
                 String state = Request.QueryString["state"];
                 String mypath = Request.QueryString["mypath"] ?? "";
-                if (!String.IsNullOrEmpty(code) && state == "100")
+                if (!String.IsNullOrEmpty(code) && !String.IsNullOrEmpty(state) && state == Request.Cookies["wechat_state"]?.Value)
                 {
 
                     WechatProxy wechat_proxy = new WechatProxy();
@@ -91,13 +91,16 @@ namespace LANNETRA.Web
                                 }
 
                                 //更新主表信息
-                                main_userInfo.nickname = String.IsNullOrEmpty(wechat_users.nickname) ? null : wechat_users.nickname;
-                                main_userInfo.sex = wechat_users.sex;
-                                main_userInfo.country = String.IsNullOrEmpty(wechat_users.country) ? null : wechat_users.country;
-                                main_userInfo.province = String.IsNullOrEmpty(wechat_users.province) ? null : wechat_users.province;
-                                main_userInfo.city = String.IsNullOrEmpty(wechat_users.city) ? null : wechat_users.city;
-                                main_userInfo.headimgurl = String.IsNullOrEmpty(wechat_users.headimgurl) ? null : wechat_users.headimgurl;
-                                userProxy.UpdateMainUsers(main_userInfo);
+                                if (main_userInfo != null)
+                                {
+                                    main_userInfo.nickname = String.IsNullOrEmpty(wechat_users.nickname) ? null : wechat_users.nickname;
+                                    main_userInfo.sex = wechat_users.sex;
+                                    main_userInfo.country = String.IsNullOrEmpty(wechat_users.country) ? null : wechat_users.country;
+                                    main_userInfo.province = String.IsNullOrEmpty(wechat_users.province) ? null : wechat_users.province;
+                                    main_userInfo.city = String.IsNullOrEmpty(wechat_users.city) ? null : wechat_users.city;
+                                    main_userInfo.headimgurl = String.IsNullOrEmpty(wechat_users.headimgurl) ? null : wechat_users.headimgurl;
+                                    userProxy.UpdateMainUsers(main_userInfo);
+                                }
 
                             }
                             if (userInfo != null)
