@@ -36,10 +36,14 @@ namespace LANNETRA.Tests
         [Fact]
         public void UserPageCarriesTheSignedInUsersData()
         {
-            string body = Body(SignedIn(null), "user=1");
+            var b = SignedIn(null);
+            string body = Body(b, "user=1");
             Assert.Contains("<title>user</title>", body);
             Assert.Equal("张小跑", Label(body, "mynickname"));
             Assert.Equal("http://127.0.0.1:8090/headimg/oStub0000000000000000000001/132", Label(body, "myHeadimgurl"));
+            // markup in a nickname is shown as text, and a NULL cur_point does not stop the page
+            Browser.Sql("update main_users set nickname='<b>小跑</b>', cur_point=null where user_id=(select user_id from wechat_users where openid='oStub0000000000000000000001')");
+            Assert.Equal("&lt;b&gt;小跑&lt;/b&gt;", Label(Body(b, "user=1"), "mynickname"));
         }
 
         [Fact]

@@ -105,6 +105,7 @@ namespace LANNETRA.Tests
             Assert.Equal("-2", Buy("茅台-930242", "9999", "2"));     // product1 = 100 yuan
             Assert.Equal("-2", Buy("洁面乳-930242", "4999", "2"));   // product2 = 50 yuan
             Assert.Equal("-2", Buy("手表-930242", "999999", "2"));
+            Assert.Equal("-1", Buy("茅台-930242", "100元", "2"));
             Assert.Equal("-1", Buy("洁面乳-930242", "5000", "0"));   // the vote of activity 930242 closes a day before its end
             Assert.Equal("0", Browser.Sql("select count(*) from orders where user_id=" + user));
         }

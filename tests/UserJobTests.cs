@@ -112,6 +112,10 @@ namespace LANNETRA.Tests
             Assert.Equal("1", browser.Action("Updtuser_active_win", ("win_id", win), ("user_name", ""), ("phone", ""), ("address", "上海"), ("remark", "")));
             Assert.Equal("王五930107\t13800930107\t上海\tr930107\t洗面奶", Browser.Run("mariadb", "-N -B lannetra",
                 "select user_name, phone, address, remark, prize_name from user_active_win where win_id=" + win));
+            // another user's prize is left alone
+            string other = Browser.Sql("insert into user_active_win(user_id,active_id,prize_name,win_time) values (" + (user + 1) + ",930107,'茅台酒',now()); select last_insert_id()");
+            Assert.Equal("-1", browser.Action("Updtuser_active_win", ("win_id", other), ("user_name", "王五930107"), ("phone", "13800930107"), ("address", "北京"), ("remark", "")));
+            Assert.Equal("NULL", Browser.Sql("select address from user_active_win where win_id=" + other));
         }
     }
 }

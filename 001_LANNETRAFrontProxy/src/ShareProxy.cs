@@ -350,7 +350,7 @@ namespace LANNETRA.FrontProxy
         {
             try
             {
-                RedisWebCache.Instance.AddUserFabulousRelCountUniversa(user_id, -1,active_id);
+                RedisWebCache.Instance.AddUserFabulousRelCountUniversa(user_id, count,active_id);
             }
             catch (Exception)
             {

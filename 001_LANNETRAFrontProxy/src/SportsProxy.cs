@@ -509,14 +509,15 @@ namespace LANNETRA.FrontProxy
             return Convert.ToInt32(Result.Message);
         }
         /// <summary>
-        /// The update is keyed by win_id. Only the contact fields and the remark are sent, so
-        /// prize_name, user_id and active_id cannot be changed through this call.
+        /// The update is keyed by win_id and the winner's user_id. Only the contact fields and the
+        /// remark are changed, so prize_name, user_id and active_id cannot be changed through this call.
         /// </summary>
         public int Updtuser_active_win(user_active_win uaw)
         {
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
                               {"win_id",uaw.win_id.ToString() },
+                              {"user_id",uaw.user_id.ToString() },
                                    {"user_name",uaw.user_name},
                                   {"phone",uaw.phone},
                                   {"address",uaw.address},

@@ -3001,17 +3001,21 @@ namespace LANNETRA.Service
 				sql += " ,remark=@remark";
 			}
 			//最后修改sql语句
-			sql +="   where win_id=@win_id";
+			sql +="   where win_id=@win_id and user_id=@user_id";
 			try	
 	        {
 				List<MySqlParameter> para = new List<MySqlParameter>();
 				para.Add(new MySqlParameter("@win_id", uaw.win_id));
+				para.Add(new MySqlParameter("@user_id", uaw.user_id));
 				para.Add(new MySqlParameter("@user_name", uaw.user_name));
 				para.Add(new MySqlParameter("@phone", uaw.phone));
 				para.Add(new MySqlParameter("@address", uaw.address));
 				para.Add(new MySqlParameter("@remark", uaw.remark));
 				
-				MySqlHelper.ExecuteNonQuery(this.connStr, sql, para.ToArray());
+				if (MySqlHelper.ExecuteNonQuery(this.connStr, sql, para.ToArray()) == 0)
+				{
+					return -1;
+				}
 			}
 			catch (Exception ex) {
 				LogHelper.Error("修改用户活动中奖表错误：" + ex.Message);

@@ -353,18 +353,14 @@ namespace LANNETRA.Service
                         main_user.country = reader.IsDBNull(8) ? null : reader.GetString(8);
                         main_user.province = reader.IsDBNull(9) ? null : reader.GetString(9);
                         main_user.city = reader.IsDBNull(10) ? null : reader.GetString(10);
-                        // Unlike the by-phone lookup, cur_point, create_time and user_level are
-                        // read without NULL checks here. A NULL in any of them makes this method
-                        // return "-1" even though the by-phone query would succeed for the same
-                        // row.
-                        main_user.cur_point = reader.GetInt32(11);
+                        main_user.cur_point = reader.IsDBNull(11) ? (int?)null : reader.GetInt32(11);
                         main_user.name = reader.IsDBNull(12) ? null : reader.GetString(12);
                         main_user.identity_type = reader.IsDBNull(13) ? (int?)null : reader.GetInt32(13);
                         main_user.identity_no = reader.IsDBNull(14) ? null : reader.GetString(14);
                         main_user.headimgurl = reader.IsDBNull(15) ? null : reader.GetString(15);
                         main_user.unit_name = reader.IsDBNull(16) ? (int?)null : reader.GetInt32(16);
-                        main_user.create_time = reader.GetDateTime(17);
-                        main_user.user_level = reader.GetInt32(18);
+                        main_user.create_time = reader.IsDBNull(17) ? (DateTime?)null : reader.GetDateTime(17);
+                        main_user.user_level = reader.IsDBNull(18) ? (int?)null : reader.GetInt32(18);
 
                     }
                 }

@@ -295,9 +295,10 @@ namespace LANNETRA.Web
                 string html_path = Request.Form["html_path"].ToString();
                 string url = imgServiceForIntranet+"cesahtmls//" + html_path;
 
-                if (CheckNet(url))
+                //只读cesahtmls目录下的正文
+                if (!Uri.UnescapeDataString(html_path).Contains("..") && CheckNet(url))
                 {
-                    string valueStr = ProcessItemToString(url);
+                    string valueStr = ProcessItemToString(url) ?? "error:正文加载失败！";
                     valueStr=valueStr.Replace("/uploadfile", imgServiceForPublic);
                     AjaxResponse(myResponse, valueStr);
 
@@ -1367,6 +1368,7 @@ namespace LANNETRA.Web
 
                 user_active_win user_Active_win = new user_active_win();
                 user_Active_win.win_id = win_id;
+                user_Active_win.user_id = user_token_info.user_id;
                 user_Active_win.user_name = user_name;
                 user_Active_win.phone = phone;
                 user_Active_win.address = address;
@@ -1637,6 +1639,7 @@ namespace LANNETRA.Web
                 catch (Exception ex)
                 {
                     Log.Error("===========", "ex.Message=" + ex.Message + "|ex.Source=" + ex.Source + "|ex.StackTrace=" + ex.StackTrace);
+                    AjaxResponse(myResponse, "-1");
                 }
             }else if (Request.Form["Action"] == "GetOrderInfo")
             {
@@ -2062,6 +2065,7 @@ namespace LANNETRA.Web
                         bitmap.Save(savePath + fileName, System.Drawing.Imaging.ImageFormat.Bmp);
                     }
 
+                    bitmap.Dispose();
                     mstream.Close();
 
                     return fileName;
@@ -2073,6 +2077,7 @@ namespace LANNETRA.Web
                     System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(mstream);
                     string fileName = GetTimeStamp() + ".jpg";
                     bitmap.Save(savePath + fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    bitmap.Dispose();
                     mstream.Close();
                     return fileName;
                 }
@@ -2136,6 +2141,7 @@ namespace LANNETRA.Web
                         strPath = picName + ".png";
                         _image.Save(Server.MapPath("~/uploadImage/" + picName + ".png"), System.Drawing.Imaging.ImageFormat.Png);
                     }
+                    _image.Dispose();
                     bmp.Dispose();
                 }
 

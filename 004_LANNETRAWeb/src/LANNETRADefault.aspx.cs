@@ -231,7 +231,7 @@ namespace LANNETRA.Web
             else if (!String.IsNullOrEmpty(Request.QueryString["user"]))
             {
                 Main_users main_Users = JsonConvert.DeserializeObject<Main_users>(new UserProxy().QueryMainUsersByUserId(user_token_info.user_id));
-                string myInfos = "<div id=\"myInfos\" style=\"display: none\"><label id=\"myHeadimgurl\" >" + main_Users.headimgurl + "</label><label id =\"mynickname\">" + main_Users.nickname + "</label><label id=\"myname\" >" + main_Users.user_name + "</label></div>";
+                string myInfos = "<div id=\"myInfos\" style=\"display: none\"><label id=\"myHeadimgurl\" >" + Server.HtmlEncode(main_Users.headimgurl) + "</label><label id =\"mynickname\">" + Server.HtmlEncode(main_Users.nickname) + "</label><label id=\"myname\" >" + Server.HtmlEncode(main_Users.user_name) + "</label></div>";
 
                 ResponseHtmls("user.html", myInfos);
 
@@ -286,7 +286,7 @@ namespace LANNETRA.Web
                     {
                         string totalFeeStr = Request.QueryString["totalFee"];
                         Main_users main_Users = JsonConvert.DeserializeObject<Main_users>(new UserProxy().QueryMainUsersByUserId(user_token_info.user_id));
-                        string myInfos = "<div style='display:none;'><label id='nickname'>" + main_Users.nickname + "</label><label id='headimgurl'>" + main_Users.headimgurl + "</label><label id='totalFee'>" + Server.HtmlEncode(totalFeeStr) + "</label></div>";
+                        string myInfos = "<div style='display:none;'><label id='nickname'>" + Server.HtmlEncode(main_Users.nickname) + "</label><label id='headimgurl'>" + Server.HtmlEncode(main_Users.headimgurl) + "</label><label id='totalFee'>" + Server.HtmlEncode(totalFeeStr) + "</label></div>";
                         ResponseHtmls(filePath, myInfos);
 
                     }
@@ -383,7 +383,7 @@ namespace LANNETRA.Web
             string htmlStr = imgServiceForIntranet + "cesahtmls//" + htmlName;
             if (CheckNet(htmlStr))
             {
-                return ProcessItemToString(htmlStr).Replace("/uploadfile", imgServiceForPublic);
+                return (ProcessItemToString(htmlStr) ?? "error:正文加载失败！").Replace("/uploadfile", imgServiceForPublic);
             }
             return "error:正文加载失败！";
 

@@ -289,6 +289,7 @@ namespace LANNETRA.Interface
                 {
                     user_active_win uaw = new user_active_win();
                     uaw.win_id = Convert.ToInt32(Form["win_id"]);
+                    uaw.user_id = Convert.ToInt32(Form["user_id"]);
                     uaw.user_name = Form["user_name"];
                     uaw.phone = Form["phone"];
                     uaw.address = Form["address"];
