@@ -117,6 +117,27 @@ namespace LANNETRA.Tests
         }
 
         [Fact]
+        public void UpdateOrdersChangesOnlyTheFieldsGiven()
+        {
+            Browser.Sql("delete from orders where out_trade_no='BE910703'; insert into orders(out_trade_no,transaction_id,user_id,total_fee,trade_create_time,trade_pay_status,order_type,product_name)"
+                + " values('BE910703','',910703,10000,'2020-01-02 03:04:05',1,1,'BE goods')");
+            Assert.StartsWith("{\"code\":1,", Call("UpdateOrders", ("orderStr", "{\"out_trade_no\":\"BE910703\",\"transaction_id\":\"wx910703\"}")));
+            Assert.Equal("wx910703\t910703\t10000.00\t2020-01-02 03:04:05\t1\t1\tBE goods", Browser.Run("mariadb", "-N -B lannetra",
+                "select transaction_id, user_id, total_fee, trade_create_time, trade_pay_status, order_type, product_name from orders where out_trade_no='BE910703'"));
+        }
+
+        [Fact]
+        public void LuckDrawWithoutADrawLeftWinsNothingAndKeepsTheQuota()
+        {
+            Browser.Sql("delete from lottery_record where user_id=910501 and active_id=910501");
+            string quota = "Prize_" + System.DateTime.Now.ToString("yyyy-MM-dd");
+            Browser.Redis("hset " + quota + " 1 5 2 5 3 5 4 5 5 5 6 5 7 5");
+            // Chance 100 always draws a prize
+            Assert.Equal("8,0", Call("LuckDraw", ("user_id", "910501"), ("active_id", "910501"), ("Number", "0"), ("Chance", "100")));
+            Assert.Equal("5\n5\n5\n5\n5\n5\n5", Browser.Redis("hmget " + quota + " 1 2 3 4 5 6 7"));
+        }
+
+        [Fact]
         public void DiscardedOrdersAreListedThenDeletedWithTheirDonation()
         {
             Browser.Sql("delete from orders where out_trade_no in ('BE910701','BE910702'); delete from donation where out_trade_no='BE910701';"

@@ -182,16 +182,16 @@ namespace LANNETRA.Service
 				request.CookieContainer = new CookieContainer();
 				request.CookieContainer.Add(cookies);
 			}
-			//如果需要POST数据  
-			if (parameters != null )
-			{
-				// Writing the body opens the request stream, so method, headers, timeout and
-				// cookies must all be set before this call.
-				PutParameters(request, parameters, requestEncoding);
-			}
 			//发送请求并获取相应回应数据
 			try
 			{
+				//如果需要POST数据  
+				if (parameters != null )
+				{
+					// Writing the body opens the request stream, so method, headers, timeout and
+					// cookies must all be set before this call.
+					PutParameters(request, parameters, requestEncoding);
+				}
                 // The success path always passes the default field names, so custom
                 // errorNo/errorMsg only apply to WebException responses.
                 return TransferResponse(request.GetResponse() as HttpWebResponse, "utf-8", "err_no",  "err_msg");
@@ -280,11 +280,17 @@ namespace LANNETRA.Service
                         else//转换成Json
                         {
                             //根据响应状态码判断数据响应是否成功,并记录成功或失败的时候传回来的message
-                            var result1 = JsonConvert.DeserializeObject<JObject>(result.Message);
-                            result.ErrorMessage = result1[errorMsg].ToString();
-                            // The error number must parse as an int, e.g. "9998"; anything else
-                            // throws FormatException.
-                            result.ErrorNo = Convert.ToInt32(result1[errorNo].ToString());
+                            // A body that is not JSON with both fields throws nothing; the result
+                            // still fails.
+                            try
+                            {
+                                var result1 = JsonConvert.DeserializeObject<JObject>(result.Message);
+                                result.ErrorMessage = result1[errorMsg].ToString();
+                                result.ErrorNo = Convert.ToInt32(result1[errorNo].ToString());
+                            }
+                            catch (Exception)
+                            {
+                            }
                         }
 					}
 				}

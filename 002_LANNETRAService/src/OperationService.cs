@@ -367,10 +367,9 @@ namespace LANNETRA.Service
                             // time of day, and only the date moves forward.
                             string t = GetActiveTime(active_id);
                             pr.Add(new MySqlParameter("@record_time", Convert.ToDateTime(t).AddDays(i).ToString()));
-                            // Inserts go through MySqlHelper with connStr, not through conn or
-                            // sqlTran, so Rollback after a failed insert does not remove rows
-                            // inserted earlier in the loop.
-                            if (MySqlHelper.ExecuteNonQuery(connStr, sql1, pr.ToArray()) != 1)
+                            // Inserts run on conn, inside sqlTran, so a failed insert rolls back
+                            // the rows inserted earlier in the loop.
+                            if (MySqlHelper.ExecuteNonQuery(conn, sql1, pr.ToArray()) != 1)
                             {
                                 sqlTran.Rollback();
                                 majorcode = -2;
@@ -405,7 +404,7 @@ namespace LANNETRA.Service
                     FROM
                     	activity_record a LEFT JOIN travel_planne t on DATE_FORMAT(a.record_time, '%Y-%m-%d') = t.rpt_date
                     where
-                    	user_id = @user_id and t.rpt_date < NOW() 
+                    	user_id = @user_id and DATE(a.record_time) < NOW() 
                     order by d";
             List<MySqlParameter> prlist1 = new List<MySqlParameter>();
             try
@@ -488,8 +487,8 @@ namespace LANNETRA.Service
 
         /// <summary>
         /// Draws every prize tier for one activity and writes each tier to win_prize. Returns "1",
-        /// or a message naming the first tier whose insert failed. Any exception is swallowed and
-        /// still yields "1", even if some tiers were already written.
+        /// or a message naming the first tier whose insert failed, or "开奖失败！" on an exception
+        /// (such as a pool too small for the draw), even if some tiers were already written.
         /// </summary>
         public string TheLottery(int active_id)
         {
@@ -584,8 +583,8 @@ namespace LANNETRA.Service
                 // Draws without replacement: every pick is removed from userNoList, so nobody wins
                 // two of tiers 2, 3 and 4. The three loops take 5 + 50 + 100 = 155 users, so the
                 // pool must hold at least that many. With a smaller pool, Next(0) returns 0,
-                // indexing the empty list throws, the catch swallows it, and the earlier tiers
-                // stay written.
+                // indexing the empty list throws, the catch returns the failure, and the earlier
+                // tiers stay written.
                 Random rd = new Random();
                 for (int i = 0; i < 5; i++)
                 {
@@ -619,9 +618,10 @@ namespace LANNETRA.Service
                     return "四等奖开奖失败！";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogHelper.Error("TheLottery error : " + ex.Message);
+                return "开奖失败！";
             }
             return "1";
 
@@ -648,10 +648,9 @@ namespace LANNETRA.Service
                             prlist.Add(new MySqlParameter("@user_id", ll));
                             prlist.Add(new MySqlParameter("@win_time", DateTime.Now));
                             prlist.Add(new MySqlParameter("@prize_id", prize_id));
-                            // Each insert runs through MySqlHelper on its own connection string,
-                            // not through conn or sqlTran. The Rollback and Commit calls act on
-                            // the transaction opened on conn.
-                            if (MySqlHelper.ExecuteNonQuery(connStr + ";Allow User Variables=True", sql, prlist.ToArray()) != 1)
+                            // Each insert runs on conn, inside sqlTran, so the Rollback and
+                            // Commit calls cover every row of the tier.
+                            if (MySqlHelper.ExecuteNonQuery(conn, sql, prlist.ToArray()) != 1)
                             {
                                 sqlTran.Rollback();
                                 return -1;
@@ -803,8 +802,9 @@ namespace LANNETRA.Service
 
             string time = DateTime.Now.ToString();
 
-            // The vote row stores the family's total after this vote, and the family row is then
-            // set to that total. Both steps commit separately.
+            // The vote row stores the family's total after this vote, and the family row's count
+            // is then raised by one in the same statement, so concurrent votes are not lost. Both
+            // steps commit separately.
             string sql1 = "insert into vote(user_id,family_id,vote_time,vote_cnt,cur_vote_cnt) values (@user_id,@family_id,now(),@vote_cnt,@cur_vote_cnt)";
             List<MySqlParameter> pr1 = new List<MySqlParameter>();
             pr1.Add(new MySqlParameter("@user_id", user_id.ToString()));
@@ -815,9 +815,8 @@ namespace LANNETRA.Service
 
             if (MySqlHelper.ExecuteNonQuery(connStr, sql1, pr1.ToArray()) == 1)
             {
-                string update = "UPDATE family SET cur_vote_cnt=@cur_vote_cnt  WHERE family_id=@family_id";
+                string update = "UPDATE family SET cur_vote_cnt=IFNULL(cur_vote_cnt,0)+1  WHERE family_id=@family_id";
                 List<MySqlParameter> pr2 = new List<MySqlParameter>();
-                pr2.Add(new MySqlParameter("@cur_vote_cnt", majorcode));
                 pr2.Add(new MySqlParameter("@family_id", family_id));
                 if (MySqlHelper.ExecuteNonQuery(connStr, update, pr2.ToArray()) == 1)
                 {
@@ -882,12 +881,10 @@ namespace LANNETRA.Service
                     fi.RankNo = dr.GetInt32(0);
                     fi.Family_id = dr.GetInt32(1);
                     fi.cur_vote_cnt = dr.IsDBNull(2) ? 0 : dr.GetInt32(2);
-                    // active_imgurl, remark and family_name are read without a NULL check, so a
-                    // NULL in any of them throws.
-                    fi.active_imgurl = dr.GetString(3);
-                    fi.Remark = dr.GetString(4);
+                    fi.active_imgurl = dr.IsDBNull(3) ? null : dr.GetString(3);
+                    fi.Remark = dr.IsDBNull(4) ? null : dr.GetString(4);
                     fi.company = dr.IsDBNull(5) ? 0 : dr.GetInt32(5);
-                    fi.family_name = dr.GetString(6);
+                    fi.family_name = dr.IsDBNull(6) ? null : dr.GetString(6);
                 }
             }
 
@@ -1159,17 +1156,16 @@ namespace LANNETRA.Service
 
 
         /// <summary>
-        /// Marks today's record as signed. The match is on exactly today at 00:00:00, so only rows
-        /// stored at midnight are updated. Returns rows changed (0 if none matched), or -1 on
-        /// error.
+        /// Marks today's record as signed. The match is on the date of record_time, whatever its
+        /// time of day. Returns rows changed (0 if none matched), or -1 on error.
         /// </summary>
         public int UpdateActivityRecord(int user_id)
         {
             string sql =
-                "UPDATE activity_record set record_type=1 where user_id=@user_id and record_time=@record_time";
+                "UPDATE activity_record set record_type=1 where user_id=@user_id and DATE(record_time)=@record_time";
             List<MySqlParameter> plist = new List<MySqlParameter>();
             plist.Add(new MySqlParameter("@user_id", user_id));
-            plist.Add(new MySqlParameter("@record_time", System.DateTime.Now.ToString("yyyy-MM-dd 00:00:00")));
+            plist.Add(new MySqlParameter("@record_time", System.DateTime.Now.ToString("yyyy-MM-dd")));
             try
             {
                 return MySqlHelper.ExecuteNonQuery(connStr, sql, plist.ToArray());
@@ -1469,28 +1465,32 @@ namespace LANNETRA.Service
             Show s = new Show();
             try
             {
-                // user_id is always set, even when the caller leaves it at 0. This keeps the SET
-                // clause non-empty, so every later field can start with a comma.
-                string sql = "update  orders SET user_id=@user_id ";
+                // out_trade_no is set to itself. This keeps the SET clause non-empty, so every
+                // later field can start with a comma.
+                string sql = "update  orders SET out_trade_no=@out_trade_no ";
                 List<MySqlParameter> plist = new List<MySqlParameter>();
                 plist.Add(new MySqlParameter("@out_trade_no", order.out_trade_no));
-                plist.Add(new MySqlParameter("@user_id", order.user_id));
+                if (order.user_id != 0)
+                {
+                    sql += " ,user_id=@user_id";
+                    plist.Add(new MySqlParameter("@user_id", order.user_id));
+                }
                 if (!string.IsNullOrEmpty(order.transaction_id))
                 {
                     sql += " ,transaction_id=@transaction_id";
                     plist.Add(new MySqlParameter("@transaction_id", order.transaction_id));
 
                 }
-                // Convert.ToString of a non-nullable value always gives a non-empty string, so
-                // total_fee, trade_pay_status and order_type are always written, zero included.
-                // Null nullable dates convert to "" and are skipped.
-                if (!string.IsNullOrEmpty(Convert.ToString(order.total_fee)))
+                // total_fee, trade_create_time, trade_pay_status and order_type are written only
+                // when they differ from their defaults. Null nullable dates convert to "" and are
+                // skipped.
+                if (order.total_fee != 0)
                 {
                     sql += " ,total_fee=@total_fee";
                     plist.Add(new MySqlParameter("@total_fee", order.total_fee));
 
                 }
-                if (!string.IsNullOrEmpty(Convert.ToString(order.trade_create_time)))
+                if (order.trade_create_time != DateTime.MinValue)
                 {
                     sql += " ,trade_create_time=@trade_create_time";
                     plist.Add(new MySqlParameter("@trade_create_time", order.trade_create_time));
@@ -1502,7 +1502,7 @@ namespace LANNETRA.Service
                     plist.Add(new MySqlParameter("@time_end", order.time_end));
 
                 }
-                if (!string.IsNullOrEmpty(Convert.ToString(order.trade_pay_status)))
+                if (order.trade_pay_status != 0)
                 {
                     sql += " ,trade_pay_status=@trade_pay_status";
                     plist.Add(new MySqlParameter("@trade_pay_status", order.trade_pay_status));
@@ -1514,7 +1514,7 @@ namespace LANNETRA.Service
                     plist.Add(new MySqlParameter("@bill_last_time", order.bill_last_time));
 
                 }
-                if (!string.IsNullOrEmpty(Convert.ToString(order.order_type)))
+                if (order.order_type != 0)
                 {
                     sql += " ,order_type=@order_type";
                     plist.Add(new MySqlParameter("@order_type", order.order_type));
@@ -1882,9 +1882,8 @@ namespace LANNETRA.Service
 
                         }
 
-                        // DeleteDonationByOutTradeNo opens its own RequiresNew scope, so its
-                        // deletes commit on their own and stay done even if deleting the orders
-                        // fails later.
+                        // DeleteDonationByOutTradeNo joins this scope, so its deletes are undone
+                        // too if deleting the orders fails later.
                         if (outTradeNo.Count > 0 && DeleteDonationByOutTradeNo(outTradeNo) == -1)
                         {
                             throw new Exception("删除donation表中的数据出错");
@@ -1937,7 +1936,7 @@ namespace LANNETRA.Service
             {
                 if (outTradeNoList.Count > 0)
                 {
-                    using (var ts = new TransactionScope(TransactionScopeOption.RequiresNew))
+                    using (var ts = new TransactionScope(TransactionScopeOption.Required))
                     {
                         foreach (string o in outTradeNoList)
                         {

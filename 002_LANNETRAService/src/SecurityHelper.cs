@@ -31,7 +31,7 @@ namespace LANNETRA.Service
             byte[] hashbytes = md5.ComputeHash(Encoding.Default.GetBytes(str));
             foreach (byte b in hashbytes)
             {
-                sb.Append(b.ToString("X"));
+                sb.Append(b.ToString("X2"));
             }
             return sb.ToString();
         }
@@ -308,12 +308,10 @@ namespace LANNETRA.Service
             RSAPKCS1SignatureFormatter RSAFormatter = new RSAPKCS1SignatureFormatter(key);
             //设置签名转换所用的哈希算法的名称
             RSAFormatter.SetHashAlgorithm("MD5");
-            //内容加密
-            content = HashWithMd5(content);
-            //字符转字节数组
-            byte[] contentByteArray = GetBytes(content);
-            //RSA.net加密之MD5withRSA
-            return GetString(RSAFormatter.CreateSignature(contentByteArray));
+            //内容的MD5哈希
+            byte[] contentByteArray = MD5.Create().ComputeHash(GetBytes(content));
+            //RSA.net加密之MD5withRSA，签名为Base64
+            return Convert.ToBase64String(RSAFormatter.CreateSignature(contentByteArray));
         }
 
         /// <summary>
@@ -326,13 +324,13 @@ namespace LANNETRA.Service
         public static bool SignatureDeformatter(string publicKey, string content, string signContent)
         {
             byte[] contentByteArray;
-            contentByteArray = GetBytes(content);
+            contentByteArray = MD5.Create().ComputeHash(GetBytes(content));
             RSACryptoServiceProvider key = new RSACryptoServiceProvider();
             key.FromXmlString(publicKey);
             RSAPKCS1SignatureDeformatter r = new RSAPKCS1SignatureDeformatter(key);
             r.SetHashAlgorithm("MD5");
             byte[] SignatureBytes;
-            SignatureBytes = GetBytes(signContent);
+            SignatureBytes = Convert.FromBase64String(signContent);
             if (r.VerifySignature(contentByteArray, SignatureBytes))
                 return true;
             else

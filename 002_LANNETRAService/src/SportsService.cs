@@ -209,7 +209,7 @@ namespace LANNETRA.Service
 						active.enroll_type = dr.GetInt32(20);
 						String dict_desc = dr.IsDBNull(21) ? null : dr.GetString(21);
 
-						if (dict_desc != "" || dict_desc != null)
+						if (dict_desc != "" && dict_desc != null)
 						{
 							active.dict_desc =dict_desc;
 						}
@@ -698,7 +698,7 @@ namespace LANNETRA.Service
 						
 						//报名地点描述
 						String dict_desc = dr.IsDBNull(7) ? null : dr.GetString(7);		
-						if (dict_desc != "" || dict_desc != null)
+						if (dict_desc != "" && dict_desc != null)
 						{
 							active.dict_desc =dict_desc;
 						}
@@ -1033,7 +1033,7 @@ namespace LANNETRA.Service
 						myEnroll.img_path = dr.IsDBNull(11) ? null : dr.GetString(11);
                         //报名地点描述
 						String dict_desc = dr.IsDBNull(12) ? null : dr.GetString(12);						
-						if (dict_desc != "" || dict_desc != null)
+						if (dict_desc != "" && dict_desc != null)
 						{
 							myEnroll.dict_desc =dict_desc;
 						}
@@ -2498,7 +2498,7 @@ namespace LANNETRA.Service
 						myEnroll.enroll_time = dr.IsDBNull(11) ? null : (DateTime?)dr.GetDateTime(11);
 						
 						String dict_desc = dr.IsDBNull(12) ? null : dr.GetString(12);
-						if (dict_desc != "" || dict_desc != null)
+						if (dict_desc != "" && dict_desc != null)
 						{
 							myEnroll.dict_desc =dict_desc;
 						}
@@ -2513,6 +2513,7 @@ namespace LANNETRA.Service
 			catch (Exception ex)
 			{
 				LogHelper.Error("查询我的拉力赛报名列表出错：" + ex.Message);
+				throw;
 			}
 			if (i == 0)
 			{
@@ -2564,7 +2565,7 @@ namespace LANNETRA.Service
 						myEnroll.img_path = dr.IsDBNull(11) ? null : dr.GetString(11);
 						//报名地点描述
 						String dict_desc = dr.IsDBNull(12) ? null : dr.GetString(12);					
-						if (dict_desc != "" || dict_desc != null)
+						if (dict_desc != "" && dict_desc != null)
 						{
 							myEnroll.dict_desc =dict_desc;
 						}
@@ -2582,6 +2583,7 @@ namespace LANNETRA.Service
 			catch (Exception ex)
 			{
 				LogHelper.Error("查询我的报名列表出错：" + ex.Message);
+				throw;
 			}
 			if (i == 0)
 			{
@@ -2853,10 +2855,14 @@ namespace LANNETRA.Service
 			{
 				//抽奖之前查询以前抽奖次数
 				int count = GetLuckUserInfo(user_id, active_id);
-				//抽奖后办理减一
+				//没有抽奖次数：退回名额，不中奖
 				if (count <= 0)
 				{
-					return result = shopping = shopping + "," + 0;
+					if (shopping != "8")
+					{
+						r.ADDLottery(shopping);
+					}
+					return result = "8," + 0;
 				}
 				LANNETRA.Model.lottery_record lr = new LANNETRA.Model.lottery_record();
 				lr.user_id = user_id;
@@ -3122,7 +3128,7 @@ namespace LANNETRA.Service
 			{
 				sql = @"select a.user_id,a.fund_id,a.u_name,a.money,a.donation_time,a.anonymity,b.number,a.headimgurl,b.sumMoney,a.nickname from
                         (select a.user_id,a.fund_id,a.u_name,a.money,a.donation_time,a.anonymity,b.headimgurl,b.nickname from donation a INNER JOIN main_users b
-                         ON a.user_id=b.user_id AND a.fund_id=@fund_id INNER JOIN orders o ON o.out_trade_no=a.out_trade_no WHERE o.trade_pay_status=1) a,(select count(*) number,SUM(money) sumMoney from donation  d,orders s WHERE d.out_trade_no=s.out_trade_no AND s.trade_pay_status=1) b  ORDER BY a.donation_time  DESC  LIMIT @begin,@count;";
+                         ON a.user_id=b.user_id AND a.fund_id=@fund_id INNER JOIN orders o ON o.out_trade_no=a.out_trade_no WHERE o.trade_pay_status=1) a,(select count(*) number,SUM(money) sumMoney from donation  d,orders s WHERE d.out_trade_no=s.out_trade_no AND s.trade_pay_status=1 AND d.fund_id=@fund_id) b  ORDER BY a.donation_time  DESC  LIMIT @begin,@count;";
 			}
 			else
 			{
