@@ -74,7 +74,7 @@ namespace LANNETRA.FrontProxy
 
 
         private bool allowAllIp = Convert.ToBoolean(ConfigurationManager.AppSettings["allowAllIp"]);
-        private uint ymzLimitCount = Convert.ToUInt32(ConfigurationManager.AppSettings["yzmLimitCount"]);
+        private uint yzmLimitCount = Convert.ToUInt32(ConfigurationManager.AppSettings["yzmLimitCount"]);
 
         /// <summary>
         /// 获取验证码
@@ -108,7 +108,7 @@ namespace LANNETRA.FrontProxy
 
                 if (client.GetSms(phone) == null)
                 {
-                    if (client.GetIpCount("sms_ip:" + ip) > ymzLimitCount)//ip发送次数超限
+                    if (client.GetIpCount("sms_ip:" + ip) > yzmLimitCount)//ip发送次数超限
                     {
                         client.SetOverCountDateIpPhoneInfo(ip, phone);
                         return 1;//调用图片验证码接口
@@ -246,18 +246,18 @@ namespace LANNETRA.FrontProxy
                       {"user_id", user_id.ToString() }
                 };
 
-                int resultFalg;
+                int resultFlag;
                 try
                 {
                     HttpResult httpResult = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + "/SendMsgByWechat", paramlist);
                     client.DelSms(phone);
-                    resultFalg = Convert.ToInt32(httpResult.Message);
+                    resultFlag = Convert.ToInt32(httpResult.Message);
                 }
                 catch(Exception)
                 {
-                    resultFalg = 0;
+                    resultFlag = 0;
                 }
-                return resultFalg;
+                return resultFlag;
             }
             //验证码错误，错满5次作废
             if (client.AddSmsFailCount(phone) >= 5)
