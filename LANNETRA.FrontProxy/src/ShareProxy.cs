@@ -47,7 +47,7 @@ namespace LANNETRA.FrontProxy
             string str = JsonConvert.SerializeObject(ai);
             Dictionary<string, string> paramlist = new Dictionary<string, string>
             {
-                { "content", str.ToString() }
+                { "content", str }
             };
 
             return Convert.ToInt32(HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("ShareInterface") + "/AddActiveInfo", paramlist).Message);
@@ -230,7 +230,7 @@ namespace LANNETRA.FrontProxy
             string str = JsonConvert.SerializeObject(order);
             Dictionary<string, string> paramlist = new Dictionary<string, string>
             {
-                { "orderStr", str.ToString() }
+                { "orderStr", str }
             };
 
             return HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("ShareInterface") + "/AddOrders", paramlist).Message;
@@ -247,7 +247,7 @@ namespace LANNETRA.FrontProxy
             string str = JsonConvert.SerializeObject(order);
             Dictionary<string, string> paramlist = new Dictionary<string, string>
             {
-                { "orderStr", str.ToString() }
+                { "orderStr", str }
             };
 
             return HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("ShareInterface") + "/UpdateOrders", paramlist).Message;
@@ -314,7 +314,7 @@ namespace LANNETRA.FrontProxy
             string str = JsonConvert.SerializeObject(list);
             Dictionary<string, string> paramlist = new Dictionary<string, string>
             {
-                {"str", Convert.ToString(str) }
+                {"str", str }
             };
             return HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("ShareInterface") + "/DeleteDiscardedOrdersList", paramlist).Message;
 

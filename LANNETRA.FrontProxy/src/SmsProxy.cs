@@ -188,7 +188,7 @@ namespace LANNETRA.FrontProxy
             }
             string[] sms = smsString.Split('|');
 
-            string smsPhone = sms[0].ToString();
+            string smsPhone = sms[0];
             int smsYzm = Convert.ToInt32(sms[1]);
 
             //未发送
@@ -227,7 +227,7 @@ namespace LANNETRA.FrontProxy
             }
             string[] sms = smsString.Split('|');
 
-            string smsPhone = sms[0].ToString();
+            string smsPhone = sms[0];
             int smsYzm = Convert.ToInt32(sms[1]);
 
             //未发送

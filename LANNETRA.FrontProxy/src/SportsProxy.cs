@@ -29,9 +29,6 @@ namespace LANNETRA.FrontProxy
         }
         public string GetRollPicture()
         {
-            // This dictionary is never sent, because the GET call takes null for its parameters.
-            Dictionary<string, string> paramInfo = new Dictionary<string, string>();
-            
             // GET with no parameters. The reply is returned as is, without parsing.
             HttpResult Result = HttpWebResponseUtility.CreateGetHttpResponse(getConfigItem("Interface") + @"/GetRollPicture", null, 30000, null,null);
             return Result.Message;
@@ -84,8 +81,6 @@ namespace LANNETRA.FrontProxy
         }
         public string GetHomePageActivity()
         {
-            // This dictionary is unused too, since the request passes null for its parameters.
-            Dictionary<string, string> paramInfo = new Dictionary<string, string>();
             HttpResult Result = HttpWebResponseUtility.CreateGetHttpResponse(getConfigItem("Interface") + @"/GetHomePageActivity", null, 30000, null, null);
             return Result.Message;
         }
@@ -215,7 +210,7 @@ namespace LANNETRA.FrontProxy
            {
 
 
-             {"teamStr", teamstr.ToString() }
+             {"teamStr", teamstr }
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/CreateTeam", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             // Convert.ToInt32 throws FormatException if the reply is not an integer, such as an
@@ -246,9 +241,9 @@ namespace LANNETRA.FrontProxy
              {"active_id", active_id.ToString() },
              {"user_id", user_id.ToString()},
              {"phone", phone.ToString()},
-             {"teamUserStr", teamUserStr.ToString() },
-             {"activityEnrollStr", activityEnrollStr.ToString() },
-             {"mainUserStr", mainUserStr.ToString() }
+             {"teamUserStr", teamUserStr },
+             {"activityEnrollStr", activityEnrollStr },
+             {"mainUserStr", mainUserStr }
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/AddEnroll", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             // The reply must parse as an int, or FormatException is thrown back to the caller.
@@ -354,7 +349,7 @@ namespace LANNETRA.FrontProxy
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
                      {"active_id",active_id.ToString() },
-                     {"ctStr",ctstr.ToString()}
+                     {"ctStr",ctstr}
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/AddCarteamEnroll", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             return Convert.ToInt32(Result.Message);
@@ -476,8 +471,8 @@ namespace LANNETRA.FrontProxy
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
                {"active_id",active_id.ToString() },
-                  {"orderStr", orderStr.ToString() },
-                   {"dStr", dStr.ToString()}
+                  {"orderStr", orderStr },
+                   {"dStr", dStr}
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/SubmissionDonations", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             return Convert.ToInt32(Result.Message);
@@ -502,7 +497,7 @@ namespace LANNETRA.FrontProxy
             string lrStr = JsonConvert.SerializeObject(lr);
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
-                  {"lrStr", lrStr.ToString() },
+                  {"lrStr", lrStr },
 
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/Addlottery_record", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");

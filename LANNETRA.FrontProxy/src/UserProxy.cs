@@ -20,8 +20,7 @@ namespace LANNETRA.FrontProxy
         public string BuildNewToken(UserTokenInfo user_token_info)
         {
             //构造tokenInfo
-            string token = null;
-            token = new VerifyService().BuildNewToken(user_token_info);
+            string token = new VerifyService().BuildNewToken(user_token_info);
             // A null or empty token is never written to the cache, and it is returned to the
             // caller unchanged.
             if (!String.IsNullOrEmpty(token))
@@ -47,8 +46,7 @@ namespace LANNETRA.FrontProxy
         /// </summary>
         public UserTokenInfo VerifyTokenInfo(string token)
         {
-            UserTokenInfo user_info = null;
-            user_info = new VerifyService().VerifyTokenInfo(token);
+            UserTokenInfo user_info = new VerifyService().VerifyTokenInfo(token);
             if (user_info == null)
             {
                 return user_info;
@@ -104,7 +102,7 @@ namespace LANNETRA.FrontProxy
 
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
-             {"wechatUserStr", wechatUserStr.ToString() }
+             {"wechatUserStr", wechatUserStr }
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/AddWechatUser", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             return Convert.ToInt32(Result.Message);
@@ -116,7 +114,7 @@ namespace LANNETRA.FrontProxy
 
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
-             {"wechatUserStr", wechatUserStr.ToString() }
+             {"wechatUserStr", wechatUserStr }
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/UpdateWechatInfo", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             return Convert.ToInt32(Result.Message);
@@ -176,7 +174,7 @@ namespace LANNETRA.FrontProxy
 
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
-             {"mainUserStr", mainUserStr.ToString() }
+             {"mainUserStr", mainUserStr }
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/UpdateMainUsers", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             return Convert.ToInt32(Result.Message);
@@ -194,7 +192,7 @@ namespace LANNETRA.FrontProxy
 
             Dictionary<string, string> paramInfo = new Dictionary<string, string>()
            {
-             {"mainUserStr", mainUserStr.ToString() }
+             {"mainUserStr", mainUserStr }
            };
             HttpResult Result = HttpWebResponseUtility.CreatePostHttpResponse(getConfigItem("Interface") + @"/GetUserIDbyInsert", paramInfo, 6000000, null, "utf-8", null, "err_no", "err_msg");
             return Convert.ToInt32(Result.Message);
