@@ -8,6 +8,7 @@ namespace LANNETRA.Service
 	using System.Text;
 	using System.Web;
 	using MySql.Data.MySqlClient;
+	using LANNETRA.Model;
 	using Newtonsoft.Json;
 	using System.Transactions;
 
@@ -27,12 +28,12 @@ namespace LANNETRA.Service
 		public string GetDatumList(int datum_type, string character, int page, int count)
 		{
 			var i = 0;
-			LANNETRA.Model.DatumModel datum = null;
-			LANNETRA.Model.ActivityModel active = null;
+			DatumModel datum = null;
+			ActivityModel active = null;
 			string sql;
 			string result = null;
-			List<LANNETRA.Model.DatumModel> list_d = new List<LANNETRA.Model.DatumModel>();
-			List<LANNETRA.Model.ActivityModel> list_a = new List<LANNETRA.Model.ActivityModel>();
+			List<DatumModel> list_d = new List<DatumModel>();
+			List<ActivityModel> list_a = new List<ActivityModel>();
 			if (datum_type == 1)
 			{
 				sql = @"SELECT
@@ -90,7 +91,7 @@ namespace LANNETRA.Service
 						while (dr.Read())
 						{
 							i = 1;
-							active = new LANNETRA.Model.ActivityModel();
+							active = new ActivityModel();
 							active.active_id = dr.GetInt32(0);
 							active.active_name = dr.GetString(1);
 							active.img_path = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -105,7 +106,7 @@ namespace LANNETRA.Service
 						while (dr.Read())
 						{
 							i = 1;
-							datum = new LANNETRA.Model.DatumModel();
+							datum = new DatumModel();
 							datum.datum_id = dr.GetInt32(0);
 							datum.active_id = dr.IsDBNull(1) ? null : (int?)dr.GetInt32(1);
 							datum.title = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -146,7 +147,7 @@ namespace LANNETRA.Service
 		{
 			string json = "0";
 			var i = 0;
-			LANNETRA.Model.ActivityModel active = null;
+			ActivityModel active = null;
 			string sql = @"SELECT
                         	a.active_id,
                         	a.active_name,
@@ -185,7 +186,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						active = new LANNETRA.Model.ActivityModel();
+						active = new ActivityModel();
 						active.active_id = dr.GetInt32(0);
 						active.active_name = dr.GetString(1);
 						active.sub_name = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -243,7 +244,7 @@ namespace LANNETRA.Service
 		{
 			var i = 0;
 			string json = "0";
-			LANNETRA.Model.DatumModel datum=null;
+			DatumModel datum=null;
 			string sql = @"SELECT
                         	datum_id,
                         	datum_type,
@@ -273,7 +274,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						datum = new LANNETRA.Model.DatumModel();
+						datum = new DatumModel();
 						datum.datum_id = dr.GetInt32(0);
 						datum.datum_type = dr.GetInt32(1);
 						datum.active_id = dr.IsDBNull(2) ? null : (int?)dr.GetInt32(2);
@@ -315,11 +316,11 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="datum_id">资料ID</param>
 		/// <returns></returns>
-		public List<LANNETRA.Model.Datum_detailModel> GetDatumDetail(int datum_id) {
+		public List<Datum_detailModel> GetDatumDetail(int datum_id) {
 
 			var i = 0;
-			LANNETRA.Model.Datum_detailModel datum = null;
-			List<LANNETRA.Model.Datum_detailModel> datums_list = new List<LANNETRA.Model.Datum_detailModel>();
+			Datum_detailModel datum = null;
+			List<Datum_detailModel> datums_list = new List<Datum_detailModel>();
 			string sql = "select datum_id,datum_sub_no,origin_path,watermark_img_path,small_img_path,img_info from datum_detail where datum_id=@datum_id ORDER BY datum_sub_no";
 
 			List<MySqlParameter> para = new List<MySqlParameter>();
@@ -331,7 +332,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						datum = new LANNETRA.Model.Datum_detailModel();
+						datum = new Datum_detailModel();
 						datum.datum_id = dr.GetInt32(0);
 						datum.datum_sub_no = dr.GetInt32(1);
 						datum.origin_path = dr.GetString(2);
@@ -362,8 +363,8 @@ namespace LANNETRA.Service
 		public string GetListPage(int datum_type)
 		{
 			var i = 0;
-			LANNETRA.Model.DatumModel datum=null;
-			List<LANNETRA.Model.DatumModel> list = new List<LANNETRA.Model.DatumModel>();
+			DatumModel datum=null;
+			List<DatumModel> list = new List<DatumModel>();
 			string sql = @"SELECT
                         	d.datum_id,
                         	d.title,
@@ -390,7 +391,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						datum = new LANNETRA.Model.DatumModel();
+						datum = new DatumModel();
 						datum.datum_id = dr.GetInt32(0);
 						datum.title = dr.IsDBNull(1) ? null : dr.GetString(1);
 						datum.title_img_path = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -421,8 +422,8 @@ namespace LANNETRA.Service
 		public string GetDetailedList(int datum_id)
 		{
 			var i = 0;
-			LANNETRA.Model.DatumModel datum=null;
-			List<LANNETRA.Model.DatumModel> list = new List<LANNETRA.Model.DatumModel>();
+			DatumModel datum=null;
+			List<DatumModel> list = new List<DatumModel>();
 			string sql = @"SELECT
                         	d.datum_id,
                         	d.title,
@@ -450,7 +451,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						datum = new LANNETRA.Model.DatumModel();
+						datum = new DatumModel();
 						datum.datum_id = dr.GetInt32(0);
 						datum.title = dr.IsDBNull(1) ? null : dr.GetString(1);
 						datum.title_img_path = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -483,8 +484,8 @@ namespace LANNETRA.Service
 		public string GetPhotoDetails(int datum_sub_no)
 		{
 			var i = 0;
-			LANNETRA.Model.Datum_detailModel dd=null;
-			List<LANNETRA.Model.Datum_detailModel> list = new List<LANNETRA.Model.Datum_detailModel>();
+			Datum_detailModel dd=null;
+			List<Datum_detailModel> list = new List<Datum_detailModel>();
 			string sql = @"SELECT
                         	dd.origin_path,
                         	d.title,
@@ -507,7 +508,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						dd = new LANNETRA.Model.Datum_detailModel();
+						dd = new Datum_detailModel();
 						dd.origin_path = dr.IsDBNull(0) ? null : dr.GetString(0);
 						dd.title = dr.IsDBNull(1) ? null : dr.GetString(1);
 						dd.imaNum = dr.IsDBNull(2) ? null : (int?)(dr.GetInt32(2));
@@ -567,8 +568,8 @@ namespace LANNETRA.Service
 		public string GetActivities(int type, int page, int count, string activeType, string activeTime, string activePlace)
 		{
 			var i = 0;
-			LANNETRA.Model.ActiveList active = null;
-			List<LANNETRA.Model.ActiveList> list = new List<LANNETRA.Model.ActiveList>();
+			ActiveList active = null;
+			List<ActiveList> list = new List<ActiveList>();
 			string sql = "";
 			string beginTime=null;
 			string endTime=null;
@@ -665,7 +666,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						active = new LANNETRA.Model.ActiveList();
+						active = new ActiveList();
 						active.active_id = dr.GetInt32(0);
 						active.active_name = dr.IsDBNull(1) ? null : dr.GetString(1);
 						active.img_path = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -734,8 +735,8 @@ namespace LANNETRA.Service
 		public string GetActiveType()
 		{
 			var i = 0;
-			LANNETRA.Model.ActiveType type = null;
-			List<LANNETRA.Model.ActiveType> list = new List<LANNETRA.Model.ActiveType>();
+			ActiveType type = null;
+			List<ActiveType> list = new List<ActiveType>();
 			string sql = @"SELECT dict_value,dict_desc from dicts where dict_key='active_type' ORDER BY dict_value";
 			try
 			{
@@ -744,7 +745,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						type = new LANNETRA.Model.ActiveType();
+						type = new ActiveType();
 						type.dict_value = dr.IsDBNull(0) ? -1 : dr.GetInt32(0);
 						type.dict_desc = dr.IsDBNull(1) ? null : dr.GetString(1);	
 						list.Add(type);
@@ -770,8 +771,8 @@ namespace LANNETRA.Service
 		public string GetActivePlace()
 		{
 			var i = 0;
-			LANNETRA.Model.ActivePlace place = null;
-			List<LANNETRA.Model.ActivePlace> list = new List<LANNETRA.Model.ActivePlace>();
+			ActivePlace place = null;
+			List<ActivePlace> list = new List<ActivePlace>();
 			string sql = @"SELECT dict_value,dict_desc from dicts where dict_key='active_place' ORDER BY dict_value";
 			try
 			{
@@ -780,7 +781,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						place = new LANNETRA.Model.ActivePlace();
+						place = new ActivePlace();
 						place.dict_value = dr.IsDBNull(0) ? -1 : dr.GetInt32(0);
 						place.dict_desc = dr.IsDBNull(1) ? null : dr.GetString(1);
 						list.Add(place);
@@ -808,8 +809,8 @@ namespace LANNETRA.Service
 		public string GetInformationNews(int datum_type, int page, int count)
 		{
 			var i = 0;
-			LANNETRA.Model.InfomationNews news=null;
-			List<LANNETRA.Model.InfomationNews> list = new List<LANNETRA.Model.InfomationNews>();	
+			InfomationNews news=null;
+			List<InfomationNews> list = new List<InfomationNews>();	
 			string sql = @"SELECT
                             	datum_id,create_time,last_update_time,title,title_img_path
                             FROM
@@ -831,7 +832,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						news = new LANNETRA.Model.InfomationNews();
+						news = new InfomationNews();
 						news.datum_id = dr.GetInt32(0);
                         news.create_time = dr.GetDateTime(1);
 						news.last_update_time = dr.IsDBNull(2) ? null : (DateTime?)dr.GetDateTime(2);
@@ -865,8 +866,8 @@ namespace LANNETRA.Service
 		public string GetDatumByIDAndType(int active_id, int datum_type, int page, int count)
 		{
 			var i = 0;
-			LANNETRA.Model.InfomationNews news=null;
-			List<LANNETRA.Model.InfomationNews> list = new List<LANNETRA.Model.InfomationNews>();
+			InfomationNews news=null;
+			List<InfomationNews> list = new List<InfomationNews>();
 			string sql = @"SELECT
                             	datum_id,create_time,last_update_time,title,title_img_path
                             FROM
@@ -888,7 +889,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						news = new LANNETRA.Model.InfomationNews();
+						news = new InfomationNews();
 						news.datum_id = dr.GetInt32(0);
 						news.create_time = dr.GetDateTime(1);
 						news.last_update_time = dr.IsDBNull(2) ? null : (DateTime?)dr.GetDateTime(2);
@@ -921,8 +922,8 @@ namespace LANNETRA.Service
 		public string GetSubActivityByID(int active_id,int page,int count)
 		{
 			var i = 0;
-			LANNETRA.Model.ActivityModel active = null;
-			List<LANNETRA.Model.ActivityModel> list = new List<LANNETRA.Model.ActivityModel>();
+			ActivityModel active = null;
+			List<ActivityModel> list = new List<ActivityModel>();
 			string sql = @"SELECT
                             	active_id,active_name,sub_name,active_type,enroll_type,create_time,active_begin_time,active_end_time,enroll_begin_time,
                             	enroll_end_time,group_enroll_amt,personal_enroll_amt,last_update_time,active_place,unit_id_list,up_active_id,active_keyword,
@@ -946,7 +947,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						active = new LANNETRA.Model.ActivityModel();
+						active = new ActivityModel();
 						active.active_id = dr.GetInt32(0);
 						active.active_name = dr.GetString(1);
 						active.sub_name = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -996,8 +997,8 @@ namespace LANNETRA.Service
 		public string GetMyEnrollList(int user_id, int page, int count)
 		{
 			var i = 0;
-			LANNETRA.Model.MyEnroll myEnroll=null;
-			List<LANNETRA.Model.MyEnroll> list = new List<LANNETRA.Model.MyEnroll>();
+			MyEnroll myEnroll=null;
+			List<MyEnroll> list = new List<MyEnroll>();
 			string sql = @"select a.active_name,a.active_type,a.active_begin_time,a.active_end_time,a.active_place,tu.user_name,b.enroll_status,b.active_id,b.user_id,a.enroll_begin_time,a.enroll_end_time,a.img_path,d.dict_desc,b.team_id,b.enroll_time
                             from activity a  INNER JOIN activity_enroll b 
                              on a.active_id=b.active_id 
@@ -1018,7 +1019,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						myEnroll = new LANNETRA.Model.MyEnroll();
+						myEnroll = new MyEnroll();
 						myEnroll.active_name = dr.IsDBNull(0) ? null : dr.GetString(0);
 						myEnroll.active_type = dr.GetInt32(1);
 						myEnroll.active_begin_time = dr.GetDateTime(2);
@@ -1068,7 +1069,7 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public string GetActiveInfoByID(int active_id)
 		{
-			LANNETRA.Model.MyEnroll myEnroll = new LANNETRA.Model.MyEnroll();
+			MyEnroll myEnroll = new MyEnroll();
 			string sql = @"SELECT
                             	a.active_name,
                             	a.active_type,
@@ -1116,7 +1117,7 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public string GetTeamInfoByID(int team_id)
 		{
-			LANNETRA.Model.BaseTeamInfo bti = new LANNETRA.Model.BaseTeamInfo();
+			BaseTeamInfo bti = new BaseTeamInfo();
 			string sql = "select team_name,create_man,phone from team where team_id=@team_id";
 			try
 			{
@@ -1161,7 +1162,7 @@ namespace LANNETRA.Service
 			{
 				user = user_id;
 			}
-			LANNETRA.Model.Team_userModel tuser = new LANNETRA.Model.Team_userModel();
+			Team_userModel tuser = new Team_userModel();
 			string sql = "select user_name,sex,identity_no,phone from team_users where team_id=@team_id and user_id=@user_id";
 			try
 			{
@@ -1209,7 +1210,7 @@ namespace LANNETRA.Service
 			{
 				user = user_id;
 			}
-			LANNETRA.Model.activity_enroll ae = new LANNETRA.Model.activity_enroll();
+			activity_enroll ae = new activity_enroll();
 			string sql = "select enroll_amt,enroll_status from activity_enroll where active_id=@active_id and user_id=@user_id";
 			List<MySqlParameter> para = new List<MySqlParameter>();
 			para.Add(new MySqlParameter("@active_id", active_id));
@@ -1244,7 +1245,7 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public string GetMyEnrollInfo(int active_id, int user_id, int team_id,string phone)
 		{
-			LANNETRA.Model.MyEnrollInfo mei = new LANNETRA.Model.MyEnrollInfo();
+			MyEnrollInfo mei = new MyEnrollInfo();
 			# region 查询 活动报名表信息
 			string e;
 			if (phone == "0")
@@ -1258,7 +1259,7 @@ namespace LANNETRA.Service
 			
 			if (e != "-1")
 			{
-				LANNETRA.Model.activity_enroll ae = JsonConvert.DeserializeObject<LANNETRA.Model.activity_enroll>(e);
+				activity_enroll ae = JsonConvert.DeserializeObject<activity_enroll>(e);
 				mei.enroll_amt = ae.enroll_amt;
 				mei.enroll_status = ae.enroll_status;
 			}
@@ -1267,7 +1268,7 @@ namespace LANNETRA.Service
 			string a = GetActiveInfoByID(active_id);
 			if (a != "-1")
 			{
-				LANNETRA.Model.MyEnroll ai = JsonConvert.DeserializeObject<LANNETRA.Model.MyEnroll>(a);
+				MyEnroll ai = JsonConvert.DeserializeObject<MyEnroll>(a);
 				mei.active_name = ai.active_name;
 				mei.active_type = ai.active_type;
 				mei.active_begin_time = ai.active_begin_time;
@@ -1282,7 +1283,7 @@ namespace LANNETRA.Service
 			string tm = GetTeamInfoByID(team_id);
 			if (tm != "-1")
 			{
-				LANNETRA.Model.BaseTeamInfo ti = JsonConvert.DeserializeObject<LANNETRA.Model.BaseTeamInfo>(tm);
+				BaseTeamInfo ti = JsonConvert.DeserializeObject<BaseTeamInfo>(tm);
 				mei.team_name = ti.team_name;
 				mei.create_man = ti.create_man;
 				mei.phone = ti.phone;
@@ -1301,7 +1302,7 @@ namespace LANNETRA.Service
 			}
 			if (u != "-1")
 			{
-				LANNETRA.Model.Team_userModel ti = JsonConvert.DeserializeObject<LANNETRA.Model.Team_userModel>(u);
+				Team_userModel ti = JsonConvert.DeserializeObject<Team_userModel>(u);
 				mei.user_name = ti.user_name;
 				mei.sex = ti.sex;
 				mei.identity_no = ti.identity_no;
@@ -1326,8 +1327,8 @@ namespace LANNETRA.Service
 		public string GetMyTeamList(int user_id, int page, int count)
 		{
 			var i = 0;
-			LANNETRA.Model.MyTeam mt=null;
-			List<LANNETRA.Model.MyTeam> list = new List<LANNETRA.Model.MyTeam>();
+			MyTeam mt=null;
+			List<MyTeam> list = new List<MyTeam>();
 			string sql = @"SELECT
                         	t.team_name,
                         	a.active_type,
@@ -1360,7 +1361,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						mt = new LANNETRA.Model.MyTeam();
+						mt = new MyTeam();
 						mt.team_name = dr.IsDBNull(0) ? null : dr.GetString(0);
 						mt.active_type = dr.GetInt32(1);
 						mt.active_begin_time = dr.GetDateTime(2);
@@ -1394,9 +1395,9 @@ namespace LANNETRA.Service
 		public string GetMyTeamInfoByTeamID(int team_id)
 		{
 			var i = 0;
-			LANNETRA.Model.BaseUserInfo bui=null;
-			List<LANNETRA.Model.BaseUserInfo> list = new List<LANNETRA.Model.BaseUserInfo>();
-			LANNETRA.Model.MyTeamInfo mti = new LANNETRA.Model.MyTeamInfo();
+			BaseUserInfo bui=null;
+			List<BaseUserInfo> list = new List<BaseUserInfo>();
+			MyTeamInfo mti = new MyTeamInfo();
 			string sql = @"SELECT
                                     	t.team_id,
                                     	t.team_name,
@@ -1447,7 +1448,7 @@ namespace LANNETRA.Service
 					while (dr1.Read())
 					{
 						i = 1;
-						bui = new LANNETRA.Model.BaseUserInfo();
+						bui = new BaseUserInfo();
 						bui.headimgurl = dr1.IsDBNull(0) ? null : dr1.GetString(0);
 						bui.name = dr1.IsDBNull(1) ? null : dr1.GetString(1);
 						bui.phone = dr1.IsDBNull(2) ? null : dr1.GetString(2);
@@ -1474,7 +1475,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="t">创建团队模型层对象</param>
 		/// <returns></returns>
-		public int CreateTeam(LANNETRA.Model.Team t)
+		public int CreateTeam(Team t)
 		{
 			int a = CheckEnrollTime(t.active_id);
 			if (a == -5 || a == -1)
@@ -1556,7 +1557,7 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public string GetTeamByID(int team_id)
 		{
-			LANNETRA.Model.Team t = new LANNETRA.Model.Team();
+			Team t = new Team();
 			string sql = "select team_name,create_man,phone,group_type,competition_type from team where team_id=@team_id";
 			List<MySqlParameter> para = new List<MySqlParameter>();
 			para.Add(new MySqlParameter("@team_id", team_id));
@@ -1584,13 +1585,13 @@ namespace LANNETRA.Service
 
 		public string GetInfo(int active_id,int team_id)
 		{
-			LANNETRA.Model.PartInfo pi = new LANNETRA.Model.PartInfo();
+			PartInfo pi = new PartInfo();
 			try
 			{
 				string m = GetActiveInfoByID(active_id);
 				if (m != "-1")
 				{
-					LANNETRA.Model.MyEnroll ac = JsonConvert.DeserializeObject<LANNETRA.Model.MyEnroll>(m);
+					MyEnroll ac = JsonConvert.DeserializeObject<MyEnroll>(m);
 					pi.active_name = ac.active_name;
 					pi.active_type = ac.active_type;
 					pi.group_enroll_amt = ac.group_enroll_amt;
@@ -1598,7 +1599,7 @@ namespace LANNETRA.Service
 				string n = GetTeamByID(team_id);
 				if (n != "-1")
 				{	
-					LANNETRA.Model.Team  te= JsonConvert.DeserializeObject<LANNETRA.Model.Team>(n);
+					Team  te= JsonConvert.DeserializeObject<Team>(n);
 					pi.team_name = te.team_name;
 					pi.group_type = te.group_type;
 					pi.competition_type = te.competition_type;
@@ -1677,7 +1678,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="tm">团队成员模型层对象</param>
 		/// <returns></returns>
-		public int AddTeamUser(LANNETRA.Model.Team_userModel tm) 
+		public int AddTeamUser(Team_userModel tm) 
 		{
 			string sql = @"INSERT INTO team_users (
                                                         	team_id,
@@ -1732,7 +1733,7 @@ namespace LANNETRA.Service
         /// </summary>
         /// <param name="ae">活动报名表模型层对象</param>
         /// <returns></returns>
-		public int AddActiveEnroll(LANNETRA.Model.activity_enroll ae)
+		public int AddActiveEnroll(activity_enroll ae)
 		{
 			string sql = @"insert into activity_enroll(active_id,user_id,team_id,enroll_time,enroll_amt,enroll_status)
                                                             VALUES(@active_id,@user_id,@team_id,@enroll_time,@enroll_amt,@enroll_status)";
@@ -1765,7 +1766,7 @@ namespace LANNETRA.Service
 		/// <param name="ae">活动报名表模型层对象</param>
 		/// <param name="mu">主用户模型层对象</param>
 		/// <returns></returns>
-		public int AddEnroll(int active_id, int user_id, string phone, LANNETRA.Model.Team_userModel tm, LANNETRA.Model.activity_enroll ae,LANNETRA.Model.Main_users mu) 
+		public int AddEnroll(int active_id, int user_id, string phone, Team_userModel tm, activity_enroll ae,Main_users mu) 
 		{
 
 			int ii=CheckEnrollTime(active_id);
@@ -1810,7 +1811,7 @@ namespace LANNETRA.Service
 						}
 						if (!string.IsNullOrEmpty(users_info))
 						{
-							LANNETRA.Model.Main_users mus = JsonConvert.DeserializeObject<LANNETRA.Model.Main_users>(users_info);
+							Main_users mus = JsonConvert.DeserializeObject<Main_users>(users_info);
 							if (Convert.ToString(mus.phone) != phone)
 							{
 								return -2;
@@ -1830,7 +1831,7 @@ namespace LANNETRA.Service
 					string new_users_info = us.QueryMainUsersByPhone(phone);
 					if (new_users_info != "-1" && !string.IsNullOrEmpty(new_users_info))
 					{
-						LANNETRA.Model.Main_users mus = JsonConvert.DeserializeObject<LANNETRA.Model.Main_users>(new_users_info);
+						Main_users mus = JsonConvert.DeserializeObject<Main_users>(new_users_info);
 						int new_user = System.Convert.ToInt32(mus.user_id);
 						if (GetUserExistence(active_id, new_user) == 1)
 						{
@@ -1868,7 +1869,7 @@ namespace LANNETRA.Service
 		/// <param name="type">0表示手机号，1表示用户ID</param>
 		/// <param name="mu">用户参数</param>
 		/// <returns></returns>
-		public int UpdateMainUsers(int type, LANNETRA.Model.Main_users mu)
+		public int UpdateMainUsers(int type, Main_users mu)
 		{
 			int i = 0;
 			string sql = null;
@@ -2008,7 +2009,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="o">意见反馈模型层对象</param>
 		/// <returns></returns>
-		public int AddOpinion(LANNETRA.Model.Opinion o)
+		public int AddOpinion(Opinion o)
 		{
 			string sql = "INSERT INTO opinion(user_id,opinion_time,memo,phone_mail) VALUES(@user_id,NOW(),@memo,@phone_mail)";
 			try
@@ -2038,8 +2039,8 @@ namespace LANNETRA.Service
 		public string GetTeamByUserID(int user_id, int active_id, int page, int count) 
 		{
 			var i = 0;
-			LANNETRA.Model.Team t=null;
-			List<LANNETRA.Model.Team> tlist = new List<LANNETRA.Model.Team>();
+			Team t=null;
+			List<Team> tlist = new List<Team>();
 			string sql = "SELECT active_id,team_name,create_time,team_id  FROM team WHERE user_id=@user_id  AND active_id=@active_id  ORDER BY  create_time DESC LIMIT @begin, @count";
 			int begin = page * count - count;
 			List<MySqlParameter> para = new List<MySqlParameter>();			
@@ -2054,7 +2055,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						t = new LANNETRA.Model.Team();
+						t = new Team();
 						t.active_id = dr.GetInt32(0);
 						t.team_name = dr.IsDBNull(1) ? null : dr.GetString(1);
 						t.create_time = dr.IsDBNull(2) ? null : (DateTime?)dr.GetDateTime(2);
@@ -2083,8 +2084,8 @@ namespace LANNETRA.Service
 		public string GetTeambyTeam_id(int team_id)
 		{
 			var i = 0;
-			LANNETRA.Model.Team t=null;
-			List<LANNETRA.Model.Team> list = new List<LANNETRA.Model.Team>();
+			Team t=null;
+			List<Team> list = new List<Team>();
 			string sql = "SELECT team_name,create_man,phone from team WHERE team_id=@team_id";
 			List<MySqlParameter> para = new List<MySqlParameter>();
 			para.Add(new MySqlParameter("@team_id", team_id));
@@ -2095,7 +2096,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						t = new LANNETRA.Model.Team();
+						t = new Team();
 						t.team_name = dr.IsDBNull(0) ? null : dr.GetString(0);
 						t.create_man = dr.IsDBNull(1) ? null : dr.GetString(1);
 						t.phone = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -2229,7 +2230,7 @@ namespace LANNETRA.Service
 		/// <param name="active_id">活动ID</param>
 		/// <param name="ct">报名人模型层对象</param>
 		/// <returns></returns>
-		public int AddCarteam(int active_id, LANNETRA.Model.Car_team ct) 
+		public int AddCarteam(int active_id, Car_team ct) 
 		{
 			int a = CheckEnrollTime(active_id);
 			if (a == -5 || a == -1)
@@ -2367,7 +2368,7 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public string GetCarTeamByID(int car_team_id,int user_id) 
 		{
-			LANNETRA.Model.CatTeamList ctl = new LANNETRA.Model.CatTeamList();
+			CatTeamList ctl = new CatTeamList();
 			string sql = "SELECT name1,mobile1,name2,mobile2,user_name,telephone,name3,mobile3 FROM car_team WHERE  car_team_id=@car_team_id AND user_id=@user_id";
 			List<MySqlParameter> para = new List<MySqlParameter>();
 			para.Add(new MySqlParameter("@car_team_id", car_team_id));
@@ -2406,13 +2407,13 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public string GetCarInfo(int active_id, int user_id, int car_team_id) 
 		{
-			LANNETRA.Model.CatTeamList ctl = new LANNETRA.Model.CatTeamList();
+			CatTeamList ctl = new CatTeamList();
 			try
 			{
 				string c = GetActiveInfoByID(active_id);
 				if (c != "-1")
 				{
-					LANNETRA.Model.MyEnroll mty = JsonConvert.DeserializeObject<LANNETRA.Model.MyEnroll>(c);
+					MyEnroll mty = JsonConvert.DeserializeObject<MyEnroll>(c);
 					ctl.active_name = mty.active_name;
 					ctl.active_begin_time = mty.active_begin_time;
 					ctl.active_end_time = mty.active_end_time;
@@ -2421,7 +2422,7 @@ namespace LANNETRA.Service
 				string x = GetCarTeamByID(car_team_id,user_id);
 				if (x != "-1")
 				{
-					LANNETRA.Model.CatTeamList ct = JsonConvert.DeserializeObject<LANNETRA.Model.CatTeamList>(x);
+					CatTeamList ct = JsonConvert.DeserializeObject<CatTeamList>(x);
 					ctl.name1 = ct.name1;
 					ctl.mobile1 = ct.mobile1;
 					ctl.name2 = ct.name2;
@@ -2446,11 +2447,11 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="user_id">用户ID</param>
 		/// <returns></returns>
-		public List<LANNETRA.Model.MyEnroll> GetCarEnroll(int user_id) 
+		public List<MyEnroll> GetCarEnroll(int user_id) 
 		{
 			var i = 0;
-			LANNETRA.Model.MyEnroll myEnroll = null;
-			List<LANNETRA.Model.MyEnroll> list = new List<LANNETRA.Model.MyEnroll>();
+			MyEnroll myEnroll = null;
+			List<MyEnroll> list = new List<MyEnroll>();
 			string sql = @"SELECT
                         	a.active_name,
                         	a.active_type,
@@ -2483,7 +2484,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						myEnroll = new LANNETRA.Model.MyEnroll();
+						myEnroll = new MyEnroll();
 						myEnroll.active_name = dr.IsDBNull(0) ? null : dr.GetString(0);
 						myEnroll.active_type = dr.GetInt32(1);
 						myEnroll.active_begin_time = dr.GetDateTime(2);
@@ -2527,11 +2528,11 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="user_id">用户ID</param>
 		/// <returns></returns>
-		public List<LANNETRA.Model.MyEnroll> GetMyEnroll(int user_id) 
+		public List<MyEnroll> GetMyEnroll(int user_id) 
 		{
 			var i = 0;
-			LANNETRA.Model.MyEnroll myEnroll=null;
-			List<LANNETRA.Model.MyEnroll> list = new List<LANNETRA.Model.MyEnroll>();
+			MyEnroll myEnroll=null;
+			List<MyEnroll> list = new List<MyEnroll>();
 			string sql = @"select a.active_name,a.active_type,a.active_begin_time,a.active_end_time,a.active_place,tu.user_name,b.enroll_status,b.active_id,b.user_id,a.enroll_begin_time,a.enroll_end_time,a.img_path,d.dict_desc,b.team_id,b.enroll_time
                             from activity a  INNER JOIN activity_enroll b 
                              on a.active_id=b.active_id 
@@ -2550,7 +2551,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						myEnroll = new LANNETRA.Model.MyEnroll();
+						myEnroll = new MyEnroll();
 						myEnroll.active_name = dr.IsDBNull(0) ? null : dr.GetString(0);
 						myEnroll.active_type = dr.GetInt32(1);
 						myEnroll.active_begin_time = dr.GetDateTime(2);
@@ -2601,14 +2602,14 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public string GetEnrollList(int user_id,int page,int count) 
 		{
-			LANNETRA.Model.MyandMyCarEnroll mac = new LANNETRA.Model.MyandMyCarEnroll();
-			List<LANNETRA.Model.MyandMyCarEnroll> list = new List<LANNETRA.Model.MyandMyCarEnroll>();
+			MyandMyCarEnroll mac = new MyandMyCarEnroll();
+			List<MyandMyCarEnroll> list = new List<MyandMyCarEnroll>();
 			string result;
 			try
 			{
 
-				List<LANNETRA.Model.MyEnroll> My = new List<LANNETRA.Model.MyEnroll>();
-				List<LANNETRA.Model.MyEnroll> Car = new List<LANNETRA.Model.MyEnroll>();
+				List<MyEnroll> My = new List<MyEnroll>();
+				List<MyEnroll> Car = new List<MyEnroll>();
 				My = GetMyEnroll(user_id);
 				Car = GetCarEnroll(user_id);
 				if (My != null)
@@ -2682,7 +2683,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="lr">抽奖模型层对象</param>
 		/// <returns></returns>
-		public int Addlottery_record(LANNETRA.Model.lottery_record lr) 
+		public int Addlottery_record(lottery_record lr) 
 		{
 			string sql = "INSERT into lottery_record(user_id,operating_time,active_id,times,record_type) values(@user_id,NOW(),@active_id,@times,@record_type)";
 			try
@@ -2706,7 +2707,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="uaw">用户活动中奖模型层对象</param>
 		/// <returns></returns>
-		public int Adduser_active_win(LANNETRA.Model.user_active_win uaw) 
+		public int Adduser_active_win(user_active_win uaw) 
 		{
 			var i = -1;
 			MySqlConnection conn = new MySqlConnection(connStr);
@@ -2864,7 +2865,7 @@ namespace LANNETRA.Service
 					}
 					return result = "8," + 0;
 				}
-				LANNETRA.Model.lottery_record lr = new LANNETRA.Model.lottery_record();
+				lottery_record lr = new lottery_record();
 				lr.user_id = user_id;
 				lr.active_id = active_id;
 				lr.times = -1;
@@ -2985,7 +2986,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="uaw">用户活动中奖模型层对象</param>
 		/// <returns></returns>
-		public int Updtuser_active_win(LANNETRA.Model.user_active_win uaw) 
+		public int Updtuser_active_win(user_active_win uaw) 
 		{
 			string sql = null;
 			//先修改前半部sql语句
@@ -3040,8 +3041,8 @@ namespace LANNETRA.Service
 			var i = 0;
             string sql = "";
             string result = "";
-			LANNETRA.Model.Foundation fn = null;  
-			List<LANNETRA.Model.Foundation> fnlist = new List<LANNETRA.Model.Foundation>();
+			Foundation fn = null;  
+			List<Foundation> fnlist = new List<Foundation>();
 			if (fund_id > 0)
 			{
 				sql = @"SELECT fund_id,fund_name,fund_desc,fund_img,begin_time,end_time FROM foundation WHERE fund_id=@fund_id";
@@ -3061,7 +3062,7 @@ namespace LANNETRA.Service
 						while (dr.Read())
 						{
 							i = 1;
-							fn = new LANNETRA.Model.Foundation();
+							fn = new Foundation();
 							fn.fund_id = dr.GetInt32(0);
 							fn.fund_name = dr.GetString(1);
 							fn.fund_desc = dr.GetString(2);
@@ -3079,7 +3080,7 @@ namespace LANNETRA.Service
 						while (dr.Read())
 						{
 							i = 1;
-							fn = new LANNETRA.Model.Foundation();
+							fn = new Foundation();
 							fn.fund_id = dr.GetInt32(0);
 							fn.fund_name = dr.GetString(1);
 							fn.fund_desc = dr.GetString(2);
@@ -3122,8 +3123,8 @@ namespace LANNETRA.Service
 		{
 			var i = 0;
 			string sql="";
-			LANNETRA.Model.donation d = null;
-			List<LANNETRA.Model.donation> dlist = new List<LANNETRA.Model.donation>();
+			donation d = null;
+			List<donation> dlist = new List<donation>();
 			if (fund_id > 0)
 			{
 				sql = @"select a.user_id,a.fund_id,a.u_name,a.money,a.donation_time,a.anonymity,b.number,a.headimgurl,b.sumMoney,a.nickname from
@@ -3148,7 +3149,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						d = new LANNETRA.Model.donation();
+						d = new donation();
 						d.user_id = dr.GetInt32(0);
 						d.fund_id =dr.GetInt32(1);
 						string u_names = dr.IsDBNull(2) ? null : dr.GetString(2);
@@ -3203,7 +3204,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="d">捐款模型层对象</param>
 		/// <returns></returns>
-		public int AddDonation(LANNETRA.Model.donation d) 
+		public int AddDonation(donation d) 
 		{
 			string sql = "INSERT INTO donation(out_trade_no,user_id,fund_id,u_name,money,donation_time,anonymity) VALUES(@out_trade_no,@user_id,@fund_id,@u_name,@money,@donation_time,@anonymity)";
 			try
@@ -3231,7 +3232,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="order">订单模型层对象</param>
 		/// <returns></returns>
-		public int Addorders(LANNETRA.Model.ordersModel order)
+		public int Addorders(ordersModel order)
 		{
 			try
 			{
@@ -3266,7 +3267,7 @@ namespace LANNETRA.Service
 			}
 			return 1;
 		}
-		public int SubmissionDonations(int active_id, LANNETRA.Model.ordersModel order,LANNETRA.Model.donation d) 
+		public int SubmissionDonations(int active_id, ordersModel order,donation d) 
 		{
 			try
 			{
@@ -3332,8 +3333,8 @@ namespace LANNETRA.Service
 		public string GetLoveRanking(int page, int count) 
 		{
 			var i = 0;
-			LANNETRA.Model.LoveRanking lr=null;
-			List<LANNETRA.Model.LoveRanking> list = new List<LANNETRA.Model.LoveRanking>();
+			LoveRanking lr=null;
+			List<LoveRanking> list = new List<LoveRanking>();
 			string sql = @"SELECT
                             	b.rownum,
                             	b.u_name,
@@ -3387,7 +3388,7 @@ namespace LANNETRA.Service
 					while (dr.Read())
 					{
 						i = 1;
-						lr = new LANNETRA.Model.LoveRanking();
+						lr = new LoveRanking();
 						lr.rownum = dr.GetInt32(0).ToString();
                         string us = dr.IsDBNull(1) ? null : dr.GetString(1);
 						lr.sumMoney = dr.GetInt32(3);

@@ -511,7 +511,7 @@ namespace LANNETRA.Service
         /// </summary>
         /// <param name="m"></param>
         /// <returns></returns>
-        public int AddMain_Users(Model.Main_users m)
+        public int AddMain_Users(Main_users m)
         {
             // A null or empty user_name is replaced with a new GUID string, so every inserted row
             // gets a non-empty user_name. This also changes the caller's object.
@@ -620,7 +620,7 @@ namespace LANNETRA.Service
         /// Inserts a main_users row and returns its generated user_id, or -1 on failure. The insert
         /// and the id read share one connection and one transaction.
         /// </summary>
-        public int GetUserIDbyInsert(Model.Main_users m)
+        public int GetUserIDbyInsert(Main_users m)
         {
             int userid = -1;
             // The connection is opened outside the try block, so a failure to open or begin the
