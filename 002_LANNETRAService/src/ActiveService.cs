@@ -272,7 +272,7 @@ namespace LANNETRA.Service
                 return JsonConvert.SerializeObject(s);
             }
             RedisWebCache.Instance.AddUser(user_id, active_id);
-            RedisWebCache.Instance.AddUserFabulousRelCountUniversa(user_id, 1, active_id);
+            RedisWebCache.Instance.AddUserFabulousRelCountUniversal(user_id, 1, active_id);
             RedisWebCache.Instance.AddUserShareRelCountUniversal(user_id, 1, active_id);
             s.code = 1;
             s.message = "分享成功";
@@ -292,7 +292,7 @@ namespace LANNETRA.Service
                 s.message = "不在活动时间范围内";
                 return JsonConvert.SerializeObject(s);
             }
-            bool freeVote = RedisWebCache.Instance.GetUserFabulousControltUniversal(user_id, 0, active_id) == 0;
+            bool freeVote = RedisWebCache.Instance.GetUserFabulousControlUniversal(user_id, 0, active_id) == 0;
             if (!freeVote && Convert.ToInt32(RedisWebCache.Instance.GetUserFabulousRelCountUniversal(user_id, active_id)) <= 0)
             {
                 s.code = 0;
@@ -330,10 +330,10 @@ namespace LANNETRA.Service
                     }
                     ts.Complete();
                 }
-                RedisWebCache.Instance.GetUserFabulousControltUniversal(user_id, 1, active_id);
+                RedisWebCache.Instance.GetUserFabulousControlUniversal(user_id, 1, active_id);
                 if (!freeVote)
                 {
-                    RedisWebCache.Instance.AddUserFabulousRelCountUniversa(user_id, -1, active_id);
+                    RedisWebCache.Instance.AddUserFabulousRelCountUniversal(user_id, -1, active_id);
                 }
                 s.code = 1;
                 s.message = productIdAndCurPoint.Split('|')[1];

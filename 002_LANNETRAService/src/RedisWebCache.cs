@@ -142,7 +142,7 @@ namespace LANNETRA.Service
             IDatabase db = redis.GetDatabase();
             string detail = string.Format("{0}:{1}", user_id, DateTime.Now.ToString("yyyy-MM-dd"));
             // The value is overwritten, not increased. This is unlike
-            // AddUserFabulousRelCountUniversa, which increments.
+            // AddUserFabulousRelCountUniversal, which increments.
             db.HashSet("user_sign_info", new[] { new HashEntry(detail, count) });
         }
         public string GetUserShareRelCount(int user_id)
@@ -272,14 +272,14 @@ namespace LANNETRA.Service
         }
 
 
-        public long GetUserFabulousControltUniversal(int user_id, int value, int active_id)
+        public long GetUserFabulousControlUniversal(int user_id, int value, int active_id)
         {
             IDatabase db = redis.GetDatabase();
             string detail = string.Format("{0}:{1}", user_id, DateTime.Now.ToString("yyyy-MM-dd"));
             return db.HashIncrement(string.Format("user_Fabulous_control:{0}", active_id), detail, value);
         }
 
-        public void AddUserFabulousRelCountUniversa(int user_id, int count, int active_id)
+        public void AddUserFabulousRelCountUniversal(int user_id, int count, int active_id)
         {
             IDatabase db = redis.GetDatabase();
             string detail = string.Format("{0}:{1}", user_id, DateTime.Now.ToString("yyyy-MM-dd"));

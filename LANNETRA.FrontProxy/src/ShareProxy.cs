@@ -346,11 +346,11 @@ namespace LANNETRA.FrontProxy
         /// <param name="user_id"></param>
         /// <param name="count"></param>
         /// <returns></returns>
-        public int AddUserFabulousRelCountUniversa(int user_id, int count,int active_id)
+        public int AddUserFabulousRelCountUniversal(int user_id, int count,int active_id)
         {
             try
             {
-                RedisWebCache.Instance.AddUserFabulousRelCountUniversa(user_id, count,active_id);
+                RedisWebCache.Instance.AddUserFabulousRelCountUniversal(user_id, count,active_id);
             }
             catch (Exception)
             {
