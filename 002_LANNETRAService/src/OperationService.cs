@@ -1146,7 +1146,7 @@ namespace LANNETRA.Service
             }
             catch (Exception ex)
             {
-                LogHelper.Error(ex.Message + "");
+                LogHelper.Error(ex.Message);
                 return -1;
             }
 
@@ -1838,7 +1838,7 @@ namespace LANNETRA.Service
             }
             catch (Exception ex)
             {
-                LogHelper.Error(ex.Message + "");
+                LogHelper.Error(ex.Message);
                 ok.code = -1;
                 ok.message = "程序错误";
                 return JsonConvert.SerializeObject(ok);
@@ -1944,7 +1944,7 @@ namespace LANNETRA.Service
                             plist.Add(new MySqlParameter("@out_trade_no", o));
                             if (MySqlHelper.ExecuteNonQuery(connStr, sql, plist.ToArray()) < 0)
                             {
-                                throw new Exception("出错的out_trade_no ：" + o.ToString());
+                                throw new Exception("出错的out_trade_no ：" + o);
                             }
                         }
 

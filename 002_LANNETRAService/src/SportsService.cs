@@ -578,9 +578,9 @@ namespace LANNETRA.Service
 				//将从时间网页获取的时间进行分割
 				string[] data = activeTime.Split('|');
 				//获取分割的活动开始时间
-				beginTime = data[0].ToString();
+				beginTime = data[0];
 				//获取分割的活动结束时间
-				endTime = data[1].ToString();
+				endTime = data[1];
 			}
 
 			if (type == 2)
@@ -679,7 +679,7 @@ namespace LANNETRA.Service
 						DateTime? date = dr.IsDBNull(6) ? null : (DateTime?)dr.GetDateTime(6);
 						if (date != null )
 						{
-							DateTime time = System.DateTime.Now;																
+							DateTime time = DateTime.Now;																
 							int result=time.CompareTo(DateTime.Parse(date.Value.ToString("yyyy-MM-dd 23:59:59")));
 							int day = 0;
 							if (result > 0)
@@ -844,7 +844,7 @@ namespace LANNETRA.Service
 			}
 			catch (Exception ex)
 			{
-                LogHelper.Error(ex.Message ?? "");
+                LogHelper.Error(ex.Message);
                 return "-1";
 			}
 			if (i == 0)
@@ -901,7 +901,7 @@ namespace LANNETRA.Service
 			}
 			catch (Exception ex)
 			{
-                LogHelper.Error(ex.Message ?? "");
+                LogHelper.Error(ex.Message);
                 return "-1";
 			}
 			if (i == 0)
@@ -1608,7 +1608,7 @@ namespace LANNETRA.Service
 			}
 			catch (Exception ex)
 			{
-				LogHelper.Error(ex.Message ?? "");
+				LogHelper.Error(ex.Message);
 				return "-1";
 			}		
 			return JsonConvert.SerializeObject(pi);
@@ -1832,7 +1832,7 @@ namespace LANNETRA.Service
 					if (new_users_info != "-1" && !string.IsNullOrEmpty(new_users_info))
 					{
 						Main_users mus = JsonConvert.DeserializeObject<Main_users>(new_users_info);
-						int new_user = System.Convert.ToInt32(mus.user_id);
+						int new_user = mus.user_id;
 						if (GetUserExistence(active_id, new_user) == 1)
 						{
 							return -4;
@@ -1998,7 +1998,7 @@ namespace LANNETRA.Service
 			}
 			catch (Exception ex)
 			{
-				LogHelper.Error(ex.Message ?? "");
+				LogHelper.Error(ex.Message);
 				return -1;
 			}
 			return i;
@@ -2435,7 +2435,7 @@ namespace LANNETRA.Service
 			}
 			catch (Exception ex)
 			{
-				LogHelper.Error(ex.Message ?? "");
+				LogHelper.Error(ex.Message);
 				return "-1";	
 			}
 			
@@ -2631,13 +2631,13 @@ namespace LANNETRA.Service
 			}
 			catch (Exception ex)
 			{
-				LogHelper.Error(ex.Message ?? "");
+				LogHelper.Error(ex.Message);
 				return "-1";
 			}
 			result = JsonConvert.SerializeObject(mac);
 			if (result.Substring(14) == "}")
 			{
-				   return result="";
+				   return "";
 			}
 			return result;
 		
@@ -2762,12 +2762,11 @@ namespace LANNETRA.Service
 		public string LuckDraw(int user_id,int active_id,int Number,int Chance) 
 		{
 			RedisLannetraCache r = RedisLannetraCache.Instance;
-			string shopping = "8";
-			string result;
+			string prize = "8";
 			if (SecureNext(1, 100) > Chance)
 			{
 				//未中奖
-				shopping = "8";
+				prize = "8";
 			}
 			else
 			{
@@ -2778,10 +2777,10 @@ namespace LANNETRA.Service
 				{
 					if(r.GetLottery("4")>=0)
 					{
-						shopping="4";
+						prize="4";
 					}else
 					{
-						shopping="8";
+						prize="8";
 					}
 				}
 				//二等奖
@@ -2789,10 +2788,10 @@ namespace LANNETRA.Service
 				{
 					if(r.GetLottery("2")>=0)
 					{
-						shopping="2";
+						prize="2";
 					}else
 					{
-						shopping="8";
+						prize="8";
 					}
 				}
 				//三等奖
@@ -2800,10 +2799,10 @@ namespace LANNETRA.Service
 				{
 					if(r.GetLottery("3")>=0)
 					{
-						shopping="3";
+						prize="3";
 					}else
 					{
-						shopping="8";
+						prize="8";
 					}
 				}
 				//四等奖
@@ -2811,10 +2810,10 @@ namespace LANNETRA.Service
 				{
 					if(r.GetLottery("5")>=0)
 					{
-						shopping="5";
+						prize="5";
 					}else
 					{
-						shopping="8";
+						prize="8";
 					}
 				}
 				//五等奖
@@ -2822,10 +2821,10 @@ namespace LANNETRA.Service
 				{
 					if(r.GetLottery("6")>=0)
 					{
-						shopping="6";
+						prize="6";
 					}else
 					{
-						shopping="8";
+						prize="8";
 					}
 				}
 				//六等奖
@@ -2833,10 +2832,10 @@ namespace LANNETRA.Service
 				{
 					if(r.GetLottery("7")>=0)
 					{
-						shopping="7";
+						prize="7";
 					}else
 					{
-						shopping="8";
+						prize="8";
 					}
 				}
 				//纪念奖
@@ -2844,10 +2843,10 @@ namespace LANNETRA.Service
 				{
 					if(r.GetLottery("1")>=0)
 					{
-						shopping="1";
+						prize="1";
 					}else
 					{
-						shopping="8";
+						prize="8";
 					}
 				}
 			}
@@ -2859,11 +2858,11 @@ namespace LANNETRA.Service
 				//没有抽奖次数：退回名额，不中奖
 				if (count <= 0)
 				{
-					if (shopping != "8")
+					if (prize != "8")
 					{
-						r.ADDLottery(shopping);
+						r.ADDLottery(prize);
 					}
-					return result = "8," + 0;
+					return "8," + 0;
 				}
 				lottery_record lr = new lottery_record();
 				lr.user_id = user_id;
@@ -2879,23 +2878,23 @@ namespace LANNETRA.Service
 					{
 						if (count <= 0)
 						{
-							return result = shopping = shopping + "," + 0;
+							return prize + "," + 0;
 						}
-						return result = shopping = shopping + "," + Convert.ToInt32(count - 1);
+						return prize + "," + (count - 1);
 
 					}
-					return result = "-1";
+					return "-1";
 				}
-				return result = "-1";
+				return "-1";
 			}
 			catch (Exception ex)
 			{
-				if(shopping!="8")
+				if(prize!="8")
 				{
-					r.ADDLottery(shopping);
+					r.ADDLottery(prize);
 				}
 				LogHelper.Error("抽奖错误：" + ex.Message);
-				return result = "-1";
+				return "-1";
 				
 			}
 
@@ -2906,7 +2905,7 @@ namespace LANNETRA.Service
 		/// </summary>
 		/// <param name="prize_name">奖品名称</param>
 		/// <returns></returns>
-		public int GetActive_WinByPrice_name(string prize_name) 
+		public int GetActive_WinByPrize_name(string prize_name) 
 		{
 			var i = 0;
 			string start_time = DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
@@ -2939,7 +2938,7 @@ namespace LANNETRA.Service
 		}
 
 		private static Random rnd = new Random();
-		private static int Get(List<float> prob)
+		private static int GetIndexByProbability(List<float> prob)
 		{
 			int result = 0;
 			//概率的总和，然后生成一个这个范围的随机数，以此决定抛出一次骰子
@@ -3155,25 +3154,25 @@ namespace LANNETRA.Service
 						string u_names = dr.IsDBNull(2) ? null : dr.GetString(2);
 						d.money = dr.GetDecimal(3);	
 						d.donation_time =GetTimeSpan(dr.GetDateTime(4));								
-						int anonyimity = dr.IsDBNull(5) ? 0 : dr.GetInt32(5);
+						int anonymity = dr.IsDBNull(5) ? 0 : dr.GetInt32(5);
 						d.number = dr.IsDBNull(6) ? 0 : (int?)dr.GetInt32(6);
                         string nickName = dr.IsDBNull(9) ? null : dr.GetString(9);
-                        if (string.IsNullOrEmpty(u_names) && anonyimity == 0)
+                        if (string.IsNullOrEmpty(u_names) && anonymity == 0)
                         {
                             d.u_name = nickName;
                             d.headimgurl = dr.IsDBNull(7) ? null : dr.GetString(7);
                         }
-                        else if (string.IsNullOrEmpty(u_names) && anonyimity == 1)
+                        else if (string.IsNullOrEmpty(u_names) && anonymity == 1)
                         {
                             d.u_name = "匿名捐款";
                             d.headimgurl = "";
                         }
-                        else if (!string.IsNullOrEmpty(u_names) && anonyimity == 1)
+                        else if (!string.IsNullOrEmpty(u_names) && anonymity == 1)
                         {
                             d.u_name = "匿名捐款";
                             d.headimgurl = "";
                         }
-                        else if (!string.IsNullOrEmpty(u_names) && anonyimity == 0)
+                        else if (!string.IsNullOrEmpty(u_names) && anonymity == 0)
                         {
                             d.u_name = u_names;
                             d.headimgurl = dr.IsDBNull(7) ? null : dr.GetString(7);
@@ -3216,7 +3215,7 @@ namespace LANNETRA.Service
 				para.Add(new MySqlParameter("@u_name", d.u_name));
 				para.Add(new MySqlParameter("@money", d.money));
 				para.Add(new MySqlParameter("@anonymity", d.anonymity));
-				para.Add(new MySqlParameter("@donation_time",System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
+				para.Add(new MySqlParameter("@donation_time",DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
 				
 				MySqlHelper.ExecuteNonQuery(this.connStr, sql, para.ToArray());
 			}
@@ -3392,14 +3391,14 @@ namespace LANNETRA.Service
 						lr.rownum = dr.GetInt32(0).ToString();
                         string us = dr.IsDBNull(1) ? null : dr.GetString(1);
 						lr.sumMoney = dr.GetInt32(3);
-                        int anyIty = dr.IsDBNull(4)?0:dr.GetInt32(4);
+                        int anonymity = dr.IsDBNull(4)?0:dr.GetInt32(4);
                         string nickName = dr.IsDBNull(5) ? null : dr.GetString(5);
-                        if (anyIty == 0)
+                        if (anonymity == 0)
                         {
                             lr.u_name = nickName;
                             lr.headimgurl = dr.IsDBNull(2) ? null : dr.GetString(2);
                         }
-                        else if (anyIty > 0)
+                        else if (anonymity > 0)
                         {
                             lr.u_name = "匿名捐款";
                             lr.headimgurl = "";
@@ -3542,7 +3541,6 @@ namespace LANNETRA.Service
 						result = result + "万";
 						break;
 					default:
-						result = result ?? "";
 						break;
 				}
 				result = result + NumberToChinese(int.Parse(strNumber.Substring(1, strNumber.Length - 1)));

@@ -196,7 +196,7 @@ namespace LANNETRA.Service
             }
             catch (Exception ex)
             {
-                LogHelper.Error(ex.Message??"");
+                LogHelper.Error(ex.Message);
                 // The string "-1", not null, marks a failure, so a caller cannot mistake an error
                 // for "not found".
                 return "-1";
@@ -500,7 +500,7 @@ namespace LANNETRA.Service
             catch (Exception ex)
             {
 
-                LogHelper.Error(ex.Message??"");
+                LogHelper.Error(ex.Message);
                 return -1;
             }
             return res;
@@ -546,7 +546,7 @@ namespace LANNETRA.Service
             {
                 // Collapses the affected-row count to 1 (inserted) or 0 (nothing inserted). The
                 // new user_id is not returned; use GetUserIDbyInsert when the id is needed.
-                if (Convert.ToInt32(MySqlHelper.ExecuteNonQuery(connStr, sql1, paras.ToArray())) > 0)
+                if (MySqlHelper.ExecuteNonQuery(connStr, sql1, paras.ToArray()) > 0)
                 {
                     return 1;
                 }
@@ -607,7 +607,7 @@ namespace LANNETRA.Service
             }
             catch (Exception ex)
             {
-                LogHelper.Error(ex.Message??"");
+                LogHelper.Error(ex.Message);
                 return "-1";
             }
             if (found == 0)
@@ -690,7 +690,7 @@ namespace LANNETRA.Service
             return userid;
         }
         
-        #region 后台接口补充
+        #region 微信用户与手机绑定
         /// <summary>
         /// 根据openid查询绑定的用户ID
         /// Returns the user_id of the wechat_users row as text, "0" when there is no row (the
