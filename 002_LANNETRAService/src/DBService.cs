@@ -3,7 +3,6 @@ namespace LANNETRA.Service
     using System;
     using System.Configuration;
     using MySql.Data.MySqlClient;
-    using LANNETRA.Service;
     using LANNETRA.Model;
     using log4net.Config;
 
@@ -18,8 +17,7 @@ namespace LANNETRA.Service
         {
            // The stored connection string is DES-encrypted; a missing or empty decrypted result
            // aborts construction, so subclasses never run with an empty connStr.
-           string temp = ConfigurationManager.ConnectionStrings["LANNETRA"].ConnectionString;
-           connStr = SecurityHelper.DecryptWithDES(temp);
+           connStr = SecurityHelper.DecryptWithDES(ConfigurationManager.ConnectionStrings["LANNETRA"].ConnectionString);
            if (string.IsNullOrEmpty(connStr))
            {
                throw new Exception("missing configuration");

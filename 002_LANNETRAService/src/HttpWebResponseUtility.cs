@@ -284,9 +284,9 @@ namespace LANNETRA.Service
                             // still fails.
                             try
                             {
-                                var result1 = JsonConvert.DeserializeObject<JObject>(result.Message);
-                                result.ErrorMessage = result1[errorMsg].ToString();
-                                result.ErrorNo = Convert.ToInt32(result1[errorNo].ToString());
+                                var errorJson = JsonConvert.DeserializeObject<JObject>(result.Message);
+                                result.ErrorMessage = errorJson[errorMsg].ToString();
+                                result.ErrorNo = Convert.ToInt32(errorJson[errorNo].ToString());
                             }
                             catch (Exception)
                             {

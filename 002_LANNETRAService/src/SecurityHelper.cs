@@ -216,7 +216,6 @@ namespace LANNETRA.Service
 
             //DES密码服务提供程序
             DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
-            int mode = provider.KeySize;
             MemoryStream stream = new MemoryStream();
             CryptoStream stream2 = new CryptoStream(stream, provider.CreateEncryptor(rgbKey, rgbIV), CryptoStreamMode.Write);
             StreamWriter writer = new StreamWriter(stream2);
@@ -323,14 +322,12 @@ namespace LANNETRA.Service
         /// <returns>是否通过效验</returns>
         public static bool SignatureDeformatter(string publicKey, string content, string signContent)
         {
-            byte[] contentByteArray;
-            contentByteArray = MD5.Create().ComputeHash(GetBytes(content));
+            byte[] contentByteArray = MD5.Create().ComputeHash(GetBytes(content));
             RSACryptoServiceProvider key = new RSACryptoServiceProvider();
             key.FromXmlString(publicKey);
             RSAPKCS1SignatureDeformatter r = new RSAPKCS1SignatureDeformatter(key);
             r.SetHashAlgorithm("MD5");
-            byte[] SignatureBytes;
-            SignatureBytes = Convert.FromBase64String(signContent);
+            byte[] SignatureBytes = Convert.FromBase64String(signContent);
             if (r.VerifySignature(contentByteArray, SignatureBytes))
                 return true;
             else
