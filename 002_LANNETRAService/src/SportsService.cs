@@ -2987,9 +2987,8 @@ namespace LANNETRA.Service
 		/// <returns></returns>
 		public int Updtuser_active_win(user_active_win uaw) 
 		{
-			string sql = null;
 			//先修改前半部sql语句
-			sql = "update user_active_win set  win_id=@win_id ";
+			string sql = "update user_active_win set  win_id=@win_id ";
 			if (!string.IsNullOrEmpty(uaw.user_name))
 			{
 				sql += " ,user_name=@user_name";
