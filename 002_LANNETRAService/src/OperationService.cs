@@ -274,7 +274,7 @@ namespace LANNETRA.Service
             prlist.Add(new MySqlParameter("@identity_no", user.identity_no));
             prlist.Add(new MySqlParameter("@phone", user.phone));
             prlist.Add(new MySqlParameter("@prize", user.prize_id));
-            prlist.Add(new MySqlParameter("@active_id", user.activet_id));
+            prlist.Add(new MySqlParameter("@active_id", user.active_id));
             int majorcode = 0;
             try
             {

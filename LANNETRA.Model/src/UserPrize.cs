@@ -7,10 +7,7 @@ namespace LANNETRA.Model
     /// </summary>
     public class UserPrize
     {
-        /// <summary>
-        /// The property is spelled activet_id, and serialized names follow that spelling.
-        /// </summary>
-        public int activet_id { get; set; }
+        public int active_id { get; set; }
         public int user_id { get; set; }
         public string name { get; set; }
         public DateTime win_time { get; set; }
