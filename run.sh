@@ -35,7 +35,7 @@ start_db() {
         wait_port 3306 || return 1
     fi
     if ! mariadb -e "use lannetra" 2>/dev/null; then
-        mariadb < "$ROOT/002_LANNETRAService/lannetra.sql" || return 1
+        mariadb < "$ROOT/LANNETRA.Service/lannetra.sql" || return 1
     fi
     mariadb -e "CREATE USER IF NOT EXISTS '$DB_USER'@'127.0.0.1' IDENTIFIED BY '$DB_PASSWORD';
         CREATE USER IF NOT EXISTS '$DB_USER'@'localhost' IDENTIFIED BY '$DB_PASSWORD';

@@ -1,4 +1,4 @@
--- LANNETRA MariaDB schema (10.11): every table/column used by the SQL in 002_LANNETRAService/src (Sports/Users/Operation/Active services).
+-- LANNETRA MariaDB schema (10.11): every table/column used by the SQL in LANNETRA.Service/src (Sports/Users/Operation/Active services).
 
 CREATE DATABASE IF NOT EXISTS lannetra DEFAULT CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;
 USE lannetra;
