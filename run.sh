@@ -97,7 +97,7 @@ start() {
         remember stubs $!
     fi
     start_app interface "$ROOT/005_LANNETRAInterface/src" 8081
-    start_app web "$ROOT/004_LANNETRAWeb/src" 8080
+    start_app web "$ROOT/LANNETRA.Web/src" 8080
     start_nginx || return 1
     wait_port 9081 && wait_port 9080 && wait_port 8080 || return 1
     # the first request of each application compiles it: make it here

@@ -11,7 +11,7 @@ namespace LANNETRA.Tests
         // a 40x20 PNG
         const string Png = "iVBORw0KGgoAAAANSUhEUgAAACgAAAAUCAIAAABwJOjsAAAAJElEQVR4nO3NMQ0AAAwEofdvupVxCwk7uy3RrGKxWCwWi8WJB336HQ594lo5AAAAAElFTkSuQmCC";
         const string Phone = "19920200001";
-        static readonly string Web = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../004_LANNETRAWeb/src"));
+        static readonly string Web = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../LANNETRA.Web/src"));
         static readonly string ActivityFolder = Path.Combine(Web, "userimg", "活动ID：920201(活动920201)");
         static readonly string CarFolder = Path.Combine(Web, "userimg", "活动ID：920201(七彩云南国际汽车拉力赛)");
 
