@@ -39,7 +39,7 @@ namespace LANNETRA.Web
             {
                 if (user_token_info == null)
                 {
-                    user_token_info = new  Model.UserTokenInfo();
+                    user_token_info = new UserTokenInfo();
                     user_token_info.user_id = Convert.ToInt32(ConfigurationManager.AppSettings["testUserID"]);
                 }
             }
@@ -82,7 +82,7 @@ namespace LANNETRA.Web
                     identifyCode = ex.Message;
                 }
 
-                AjaxResponse(myResponse, identifyCode.ToString());
+                AjaxResponse(myResponse, identifyCode);
 
             }
             else if (Request.Form["Action"] == "SendMsgByNet")
@@ -193,8 +193,7 @@ namespace LANNETRA.Web
                 int count = Convert.ToInt32(Request.Form["count"]);
                 SportsProxy sportsProxy = new SportsProxy();
           
-                string returnResult = "";
-                returnResult = sportsProxy.GetDatumList(datum_type,character, page, count);
+                string returnResult = sportsProxy.GetDatumList(datum_type,character, page, count);
   
                 if (String.IsNullOrEmpty(returnResult))
                 {
@@ -269,8 +268,7 @@ namespace LANNETRA.Web
             else if (Request.Form["Action"] == "GetRollPicture")
             {
                 SportsProxy sportsProxy = new SportsProxy();
-                string returnResult = "";
-                returnResult = sportsProxy.GetRollPicture();
+                string returnResult = sportsProxy.GetRollPicture();
                 if (String.IsNullOrEmpty(returnResult))
                 {
                     AjaxResponse(myResponse, "");
@@ -314,8 +312,7 @@ namespace LANNETRA.Web
             {
                 //获取活动类型和地点
                 SportsProxy sportsProxy = new SportsProxy();
-                string returnResult = "";
-                returnResult = sportsProxy.GetActiveTypeAndPlace();
+                string returnResult = sportsProxy.GetActiveTypeAndPlace();
                 AjaxResponse(myResponse, returnResult);
                 return;
             }
@@ -332,7 +329,7 @@ namespace LANNETRA.Web
                 {
                     int days = int.Parse(activeTime);
                     DateTime now = DateTime.Now;
-                    DateTime daysLater = System.DateTime.Now.AddDays(days);
+                    DateTime daysLater = DateTime.Now.AddDays(days);
                     DateTime start;
                     DateTime end;
                     if (now > daysLater)
@@ -350,9 +347,7 @@ namespace LANNETRA.Web
                
 
                 SportsProxy sportsProxy = new SportsProxy();
-                string returnResult = "";
-
-                returnResult = sportsProxy.GetActivities(type, page, count, activeType,activeTime,activePlace);
+                string returnResult = sportsProxy.GetActivities(type, page, count, activeType,activeTime,activePlace);
                 if (String.IsNullOrEmpty(returnResult))
                 {
                     AjaxResponse(myResponse, "");
@@ -408,8 +403,7 @@ namespace LANNETRA.Web
                 int count = Convert.ToInt32(Request.Form["count"]);
                 int datum_type = Convert.ToInt32(Request.Form["datum_type"]);
                 SportsProxy sportsProxy = new SportsProxy();
-                string returnResult = "";
-                returnResult = sportsProxy.GetInformationNews(datum_type,page, count);
+                string returnResult = sportsProxy.GetInformationNews(datum_type,page, count);
 
                 if (String.IsNullOrEmpty(returnResult))
                 {
@@ -472,8 +466,7 @@ namespace LANNETRA.Web
                 int page = Convert.ToInt32(Request.Form["page"]);
                 int count = Convert.ToInt32(Request.Form["count"]);
                 SportsProxy sportsProxy = new SportsProxy();
-                string returnResult = "";
-                returnResult = sportsProxy.GetDatumByIDAndType(active_id, datum_type, page, count);
+                string returnResult = sportsProxy.GetDatumByIDAndType(active_id, datum_type, page, count);
 
                 if (String.IsNullOrEmpty(returnResult))
                 {
@@ -535,8 +528,7 @@ namespace LANNETRA.Web
                 int page = Convert.ToInt32(Request.Form["page"]);
                 int count = Convert.ToInt32(Request.Form["count"]);
                 SportsProxy sportsProxy = new SportsProxy();
-                string returnResult = "";
-                returnResult = sportsProxy.GetSubActivityByID(active_id, page, count);
+                string returnResult = sportsProxy.GetSubActivityByID(active_id, page, count);
                 if (String.IsNullOrEmpty(returnResult))
                 {
                     AjaxResponse(myResponse, "");
@@ -621,7 +613,7 @@ namespace LANNETRA.Web
                     for (int i = 0; i < myandMyCarEnroll.Mylist.Count; i++)
                     {
                         MyEnroll myEnroll = myandMyCarEnroll.Mylist[i];
-                        myEnroll.img_path = ImgStrToULRPath(myEnroll.img_path);
+                        myEnroll.img_path = ImgStrToURLPath(myEnroll.img_path);
 
                         myandMyCarEnroll.Mylist[i] = myEnroll;
                     }
@@ -654,7 +646,7 @@ namespace LANNETRA.Web
 
                 if (myEnrollInfo != null)
                 {
-                    myEnrollInfo.img_path = ImgStrToULRPath(myEnrollInfo.img_path);
+                    myEnrollInfo.img_path = ImgStrToURLPath(myEnrollInfo.img_path);
 
                     AjaxResponse(myResponse, JsonConvert.SerializeObject(myEnrollInfo),true);
                     return;
@@ -688,7 +680,7 @@ namespace LANNETRA.Web
                     for (int i = 0; i < myTeamInfoList.Count; i++)
                     {
                         MyTeam myTeam = myTeamInfoList[i];
-                        myTeam.img_path = ImgStrToULRPath(myTeam.img_path);
+                        myTeam.img_path = ImgStrToURLPath(myTeam.img_path);
 
                         myTeamInfoList[i] = myTeam;
                     }
@@ -721,7 +713,7 @@ namespace LANNETRA.Web
 
                 if (myTeamInfo != null)
                 {
-                    myTeamInfo.img_path = ImgStrToULRPath(myTeamInfo.img_path);
+                    myTeamInfo.img_path = ImgStrToURLPath(myTeamInfo.img_path);
 
                     AjaxResponse(myResponse, JsonConvert.SerializeObject(myTeamInfo),true);
                     return;
@@ -1076,8 +1068,7 @@ namespace LANNETRA.Web
                 team.telephone3 = telephone3;
                 team.mobile3 = mobile3;
 
-                string imgStr = "";
-                imgStr = image1 +";"+ image2;
+                string imgStr = image1 +";"+ image2;
                 if (image1 == "")
                 {
                     imgStr = imgStr.Substring(1);
@@ -1149,7 +1140,7 @@ namespace LANNETRA.Web
 
                 if (catTeamList != null)
                 {
-                    catTeamList.img_path = ImgStrToULRPath(catTeamList.img_path);
+                    catTeamList.img_path = ImgStrToURLPath(catTeamList.img_path);
 
                     AjaxResponse(myResponse, JsonConvert.SerializeObject(catTeamList),true);
                     return;
@@ -1445,7 +1436,7 @@ namespace LANNETRA.Web
 
                 //获取用户openID
                 UserProxy userProxy = new UserProxy();
-                WechatUsers wechatUsers = Newtonsoft.Json.JsonConvert.DeserializeObject<WechatUsers>(userProxy.QueryWechatUsersByUserID(user_token_info.user_id));
+                WechatUsers wechatUsers = JsonConvert.DeserializeObject<WechatUsers>(userProxy.QueryWechatUsersByUserID(user_token_info.user_id));
 
                 //通过openID和订单号获取微信预支付ID
                 JsApiPay jsApiPay = new JsApiPay(this);
@@ -1597,7 +1588,7 @@ namespace LANNETRA.Web
                             {
                                 //获取用户openID
                                 UserProxy userProxy = new UserProxy();
-                                WechatUsers wechatUsers = Newtonsoft.Json.JsonConvert.DeserializeObject<WechatUsers>(userProxy.QueryWechatUsersByUserID(user_id));
+                                WechatUsers wechatUsers = JsonConvert.DeserializeObject<WechatUsers>(userProxy.QueryWechatUsersByUserID(user_id));
 
                                 //通过openID和订单号获取微信预支付ID
                                 JsApiPay jsApiPay = new JsApiPay(this);
@@ -1663,7 +1654,7 @@ namespace LANNETRA.Web
                 if (returnResult == 1)
                 {
                     //修改订单状态为已退货
-                    orderListShow orderListShow = Newtonsoft.Json.JsonConvert.DeserializeObject<orderListShow>(shareProxy.GetOrderInfo(out_trade_no));
+                    orderListShow orderListShow = JsonConvert.DeserializeObject<orderListShow>(shareProxy.GetOrderInfo(out_trade_no));
                     ordersModel orderInfo = orderListShow.list[0];
                     if (orderInfo.trade_pay_status == 1)
                     {
@@ -1717,7 +1708,7 @@ namespace LANNETRA.Web
 
             for (int i = 0; i < list.Count; i++)
             {
-                list[i].img_path = ImgStrToULRPath(list[i].img_path);
+                list[i].img_path = ImgStrToURLPath(list[i].img_path);
             }
 
             return JsonConvert.SerializeObject(list);
@@ -1730,7 +1721,7 @@ namespace LANNETRA.Web
 
             for (int i = 0; i < list.Count; i++)
             {
-                list[i].img_path = ImgStrToULRPath(list[i].img_path);
+                list[i].img_path = ImgStrToURLPath(list[i].img_path);
             }
 
             return JsonConvert.SerializeObject(list);
@@ -1771,7 +1762,7 @@ namespace LANNETRA.Web
 
             for (int i = 0; i < list.Count; i++)
             {
-                list[i].title_img_path = ImgStrToULRPath(list[i].title_img_path);
+                list[i].title_img_path = ImgStrToURLPath(list[i].title_img_path);
             }
 
             return JsonConvert.SerializeObject(list);
@@ -1792,7 +1783,7 @@ namespace LANNETRA.Web
                     //"/fundsPicture/202001/43a0a1ffdb48434f9e70f3fb89e0407b.png@/fundsPicture/202001/4a2761b3406e4f32bc3a72a8bf5fb582.png"
                     if (img.Length > 5)
                     {                        
-                        model.img_path = ImgStrToULRPath(model.img_path);
+                        model.img_path = ImgStrToURLPath(model.img_path);
                     }
                 }
 
@@ -1962,7 +1953,7 @@ namespace LANNETRA.Web
             return result;
         }
 
-        private string ImgStrToULRPath(string s)
+        private string ImgStrToURLPath(string s)
         {
 
             if (!String.IsNullOrEmpty(s))
@@ -2046,7 +2037,7 @@ namespace LANNETRA.Web
                     
                     string[] imgArray = imgBase64StringOrPath.Split(new char[1] { ',' });
                     MemoryStream mstream = new MemoryStream(Convert.FromBase64String(imgArray[1]));
-                    System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(mstream);
+                    Bitmap bitmap = new Bitmap(mstream);
                     string fileName = "";
 
                     if (imgArray[0].ToLower().Contains("jpg") || imgArray[0].ToLower().Contains("jpeg") || imgArray[0].ToLower().Contains("jgp"))
@@ -2074,7 +2065,7 @@ namespace LANNETRA.Web
                 else
                 {
                     MemoryStream mstream = new MemoryStream(Convert.FromBase64String(imgBase64StringOrPath));
-                    System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(mstream);
+                    Bitmap bitmap = new Bitmap(mstream);
                     string fileName = GetTimeStamp() + ".jpg";
                     bitmap.Save(savePath + fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
                     bitmap.Dispose();
@@ -2091,7 +2082,7 @@ namespace LANNETRA.Web
 
         private string MyReadTestTxt(string filePath)
         {
-            StreamReader sr = new StreamReader(filePath, System.Text.Encoding.UTF8);
+            StreamReader sr = new StreamReader(filePath, Encoding.UTF8);
             string returnData = sr.ReadToEnd();
             sr.Close();
             return returnData;
@@ -2104,8 +2095,8 @@ namespace LANNETRA.Web
             {
                 //上传过来的base64格式的图片编码
                 string strPath = ""; //保存图片的路径
-                System.DateTime epochStart = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, 0));
-                long utc = System.DateTime.Now.Ticks - epochStart.Ticks;
+                DateTime epochStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1, 0, 0, 0, 0));
+                long utc = DateTime.Now.Ticks - epochStart.Ticks;
                 string picName = utc.ToString();
 
                 int imgW = int.Parse(imgWidth);

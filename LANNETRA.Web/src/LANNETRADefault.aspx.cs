@@ -96,23 +96,23 @@ namespace LANNETRA.Web
 
                     if (activityModel.enroll_begin_time != null && activityModel.enroll_end_time != null && activityModel.active_begin_time != null && activityModel.active_end_time != null)
                     {
-                        if (System.DateTime.Now < activityModel.enroll_begin_time)
+                        if (DateTime.Now < activityModel.enroll_begin_time)
                         {
                             myStatus = "0";
                         }
-                        else if (System.DateTime.Now >= activityModel.enroll_begin_time && System.DateTime.Now < activityModel.enroll_end_time)
+                        else if (DateTime.Now >= activityModel.enroll_begin_time && DateTime.Now < activityModel.enroll_end_time)
                         {
                             myStatus = "1";
                         }
-                        else if (System.DateTime.Now >= activityModel.enroll_end_time && System.DateTime.Now < activityModel.active_begin_time)
+                        else if (DateTime.Now >= activityModel.enroll_end_time && DateTime.Now < activityModel.active_begin_time)
                         {
                             myStatus = "2";
                         }
-                        else if (System.DateTime.Now >= activityModel.active_begin_time && System.DateTime.Now < activityModel.active_end_time)
+                        else if (DateTime.Now >= activityModel.active_begin_time && DateTime.Now < activityModel.active_end_time)
                         {
                             myStatus = "3";
                         }
-                        else if (System.DateTime.Now >= activityModel.active_end_time)
+                        else if (DateTime.Now >= activityModel.active_end_time)
                         {
                             myStatus = "4";
                         }
@@ -267,7 +267,7 @@ namespace LANNETRA.Web
             {
                 string toLive = Request.QueryString["live"];
                 string filePath = "live/" + toLive + ".html";
-                if (System.IO.File.Exists(Server.MapPath("~/" + filePath)))
+                if (File.Exists(Server.MapPath("~/" + filePath)))
                 {
                     ResponseHtmls(filePath, "");
                 }
@@ -280,7 +280,7 @@ namespace LANNETRA.Web
             {
                 string toFoundation = Request.QueryString["foundation"];
                 string filePath = "foundation/" + toFoundation + ".html";
-                if (System.IO.File.Exists(Server.MapPath("~/" + filePath)))
+                if (File.Exists(Server.MapPath("~/" + filePath)))
                 {
                     if (toFoundation == "SharePay")
                     {
@@ -314,7 +314,7 @@ namespace LANNETRA.Web
                 else
                 {
                     string filePath = "signin/" + signin + ".html";
-                    if (System.IO.File.Exists(Server.MapPath("~/" + filePath)))
+                    if (File.Exists(Server.MapPath("~/" + filePath)))
                     {
                         ResponseHtmls(filePath, "");
                     }
@@ -328,7 +328,7 @@ namespace LANNETRA.Web
             {
                 string vote = Request.QueryString["vote"];
                 string filePath = "vote/" + vote + ".html";
-                if (System.IO.File.Exists(Server.MapPath("~/" + filePath)))
+                if (File.Exists(Server.MapPath("~/" + filePath)))
                 {
                     ResponseHtmls(filePath, "");
                 }
@@ -491,7 +491,7 @@ namespace LANNETRA.Web
             }
         }
 
-        private string DateTimetoString(Nullable<System.DateTime> date)
+        private string DateTimetoString(Nullable<DateTime> date)
         {
             if (date == null)
             {

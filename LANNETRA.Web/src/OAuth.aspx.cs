@@ -133,7 +133,7 @@ namespace LANNETRA.Web
         public string GetUser_Name()
         {
             DateTime start = DateTime.Now;
-            DateTime origin = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, 0));
+            DateTime origin = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1, 0, 0, 0, 0));
             long timestamp = (start.Ticks - origin.Ticks) / 10000;
             return "name_" + timestamp.ToString();
         }
